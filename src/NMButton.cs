@@ -105,6 +105,16 @@ public class NMButton : FButton
         return result;
     }
 
+    public FSprite AddBadge(string badgeElementName)
+    {
+        content = new FSpacer(FSpacerType.Horizontal);
+        badge = new FSprite(badgeElementName);
+        content.AddChild(badge);
+        content.UpdatePositions();
+        AddChild(content);
+        return badge;
+    }
+
     public override void HandleAddedToStage()
     {
         base.HandleAddedToStage();

@@ -279,7 +279,7 @@ namespace JalneRen {
 						_cannonsButtonProgress.color = Color.Lerp(Color.black, ThemeManager.instance.buttonColor, 0.65f);
 				}
 			
-				public void Close(bool instant) {
+				public void Close(bool instant = false) {
 						if(instant) {
 								_openProgress = 0f;
 						}

@@ -20,5 +20,15 @@ namespace JalneRen
 		/// Must equal the highest event id plus one; update it when adding an event.
 		/// </summary>
 		public const int nrOfEvents			= 8;
+
+		public const int Resume				= Touch;
+		public const int Next				= Done;
+		public const int Result				= GameOver;
+		public const int SecondChanceRequested	= Second_Chance;
+		public const int SecondChanceDeclined	= Declined;
+		public const int ExtraLife			= Reward;
+		public const int RewardedVideoSkipped	= Error;
+		public const int PauseButtonPressed	= Pause;
+		public const int End				= nrOfEvents;
 	}
 }

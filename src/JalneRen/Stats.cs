@@ -228,6 +228,7 @@ namespace JalneRen
                     _instance.Save();
                 }
             }
+            RemoteSettings.Updated += HandleRemoteUpdate;
         }
 
 

@@ -1,0 +1,147 @@
+using UnityEngine;
+
+namespace JalneRen
+{
+	/// <summary>
+	/// Extra lives held (Stats.heartsBalance), under the coin bar on the tabs stage. A tap while
+	/// the menu is open and no dialog is up starts the extra-lives purchase.
+	/// </summary>
+	public class HeartBar : FContainer
+	{
+		private static HeartBar _instance;
+
+		private FSliceSprite _background;
+		private FSprite _heart;
+		private NMLabel _label;
+		private FButton _button;
+		private float _size;
+		private long _hearts = -1;
+
+		private bool _showing;
+		private float _showProgress;
+		private float _showSpeed;
+		private float _showDelay;
+		private float _openY;
+		private float _closedY;
+
+		public HeartBar()
+		{
+			_background = new FSliceSprite("Shadow", 10f, 10f, 10f, 10f, 10f, 10f);
+			AddChild(_background);
+
+			_heart = new FSprite("Heart");
+			_size = _heart.height;
+			_heart.x = -_size * 0.5f;
+			AddChild(_heart);
+
+			_label = new NMLabel(Assets.font, "0", Defines.textFontSize);
+			_label.shouldDestroyOnRemoveFromStage = false;
+			AddChild(_label);
+
+			_button = new FButton("Empty");
+			AddChild(_button);
+			_button.SignalRelease += HandleButtonRelease;
+
+			x = Core.guiHalfWidth - Defines.GUI_SPACING * 3f;
+			_openY = Core.guiHalfHeight - Core.safeAreaTop - Defines.GUI_SPACING * 4f - _size * 2.5f;
+			_closedY = Core.guiHalfHeight + _size * 4f;
+			y = _closedY;
+			isVisible = false;
+
+			BallBlastMain.stageTabs.AddChild(this);
+			ListenForUpdate(Update);
+			ThemeManager.instance.ThemeSwitched += UpdateColors;
+			UpdateColors();
+			UpdateHearts();
+		}
+
+		public static HeartBar instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = new HeartBar();
+				}
+				return _instance;
+			}
+		}
+
+		/// <summary>
+		/// Slides the bar in after delay seconds, taking 1/speed seconds. Does nothing while it is
+		/// already shown.
+		/// </summary>
+		public void ShowHearts(float speed, float delay)
+		{
+			if (_showing)
+			{
+				return;
+			}
+			_showing = true;
+			_showSpeed = speed;
+			_showDelay = delay;
+			_showProgress = 0;
+		}
+
+		private void HandleButtonRelease(FButton button)
+		{
+			if (!isVisible || Menu.instance.menuState != MenuStates.Open || Menu.instance.dialogOpen)
+			{
+				return;
+			}
+			Menu.instance.ShowProgressIndicator();
+			VoodooSauceManager.instance.StartPurchase(VoodooSauceManager.extraLivesProductId);
+		}
+
+		private void UpdateHearts()
+		{
+			long hearts = Stats.instance.heartsBalance;
+			if (hearts == _hearts)
+			{
+				return;
+			}
+			// A rise pops the heart.
+			if (_hearts >= 0 && hearts > _hearts)
+			{
+				_heart.scale = 1.5f;
+			}
+			_hearts = hearts;
+			_label.text = _hearts.ToString();
+
+			_label.x = -_size - Defines.GUI_SPACING - _label.width * 0.5f;
+			_background.width = _size + Defines.GUI_SPACING * 3f + _label.width;
+			_background.height = _size + Defines.GUI_SPACING;
+			_background.x = Defines.GUI_SPACING - _background.width * 0.5f;
+			_button.sprite.width = _background.width;
+			_button.sprite.height = _background.height;
+			_button.x = _background.x;
+		}
+
+		private void UpdateColors()
+		{
+			_background.color = ThemeManager.instance.shadowColor;
+			_heart.color = Color.red;
+			_label.color = ThemeManager.instance.textColor;
+		}
+
+		private void Update()
+		{
+			if (_showing && _showProgress < 1)
+			{
+				if (_showDelay > 0)
+				{
+					_showDelay -= Core.time;
+				}
+				else
+				{
+					isVisible = true;
+					_showProgress = Mathf.Min(1, _showProgress + Core.time * _showSpeed);
+					y = NMMath.Lerp(_closedY, _openY, NMMath.EaseOutBack(_showProgress));
+				}
+			}
+
+			UpdateHearts();
+			_heart.scale = NMMath.Merge(_heart.scale, 1, 10 * Core.time);
+		}
+	}
+}

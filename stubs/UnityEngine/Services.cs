@@ -1,0 +1,31 @@
+// Stand-ins for the host engine's service packages the game names: Unity Analytics (prints each event),
+// the Unity Purchasing failure reasons, and the UI namespace (nothing of it is used).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Analytics
+{
+	public static class Analytics
+	{
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		{
+			Console.Out.WriteLine("Analytics: " + customEventName + " {" + string.Join(",", eventData.Select(kv => kv.Key + "=" + kv.Value)) + "}");
+		}
+	}
+}
+
+namespace UnityEngine.Purchasing
+{
+	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+
+	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+}
+
+namespace UnityEngine.UI
+{
+	// keeps the namespace present for `using UnityEngine.UI;`
+	internal static class Namespace
+	{
+	}
+}

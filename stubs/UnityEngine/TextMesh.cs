@@ -1,0 +1,123 @@
+// Stand-in for the host engine's text drawing: TextMesh, Renderer/MeshRenderer, Material, Font, Bounds,
+// TextAnchor, TextAlignment and Rendering.ShadowCastingMode. Nothing is drawn; the renderer's bounds
+// measure the text with fixed per-character metrics.
+using System.Text.RegularExpressions;
+
+namespace UnityEngine
+{
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public enum TextAlignment { Left, Center, Right }
+
+	public struct Bounds
+	{
+		public Vector3 center;
+		public Vector3 size;
+
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+
+		public Vector3 extents { get { return size * 0.5f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+	}
+
+	public class Material : Object
+	{
+		public Color color = Color.white;
+
+		public Material() { }
+		public Material(Material source) { name = source.name; color = source.color; }
+	}
+
+	public class Font : Object
+	{
+		public Font() : this("Font") { }
+		public Font(string name) { this.name = name; material = new Material(); material.name = name; }
+
+		public Material material { get; set; }
+		public int lineHeight { get { return 0; } }
+	}
+
+	public class TextMesh : Component
+	{
+		// fixed metrics: a character is this share of the font size wide, a line one font size high
+		public const float CharacterWidth = 0.6f;
+
+		public string text = string.Empty;
+		public Font font;
+		public int fontSize;
+		public float characterSize = 1f;
+		public float lineSpacing = 1f;
+		public TextAnchor anchor = TextAnchor.UpperLeft;
+		public TextAlignment alignment = TextAlignment.Left;
+		public bool richText = true;
+		public Color color = Color.white;
+
+		// unscaled size of the text block
+		internal Vector2 Measure()
+		{
+			if (string.IsNullOrEmpty(text)) return Vector2.zero;
+			string[] lines = (richText ? Regex.Replace(text, "<[^>]*>", string.Empty) : text).Split('\n');
+			int longest = 0;
+			foreach (string line in lines) longest = Mathf.Max(longest, line.Length);
+			float size = fontSize * characterSize;
+			return new Vector2(longest * size * CharacterWidth, lines.Length * size * lineSpacing);
+		}
+	}
+
+	public class Renderer : Component
+	{
+		Material _material;
+
+		public Material sharedMaterial { get; set; }
+		public bool receiveShadows { get; set; }
+		public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
+
+		// the first read gives this renderer its own copy of the shared material
+		public Material material
+		{
+			get
+			{
+				if (_material == null) _material = sharedMaterial != null ? new Material(sharedMaterial) : new Material();
+				sharedMaterial = _material;
+				return _material;
+			}
+			set { _material = value; sharedMaterial = value; }
+		}
+
+		// world-space, axis-aligned box of the text, with the transform's scale and rotation
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 pos = transform.position;
+				TextMesh mesh = GetComponent<TextMesh>();
+				if (mesh == null) return new Bounds(pos, Vector3.zero);
+				Vector2 size = mesh.Measure();
+				int a = (int)mesh.anchor;
+				// offset of the box centre from the anchor point, in text space
+				Vector3 offset = new Vector3((1 - a % 3) * 0.5f * size.x, (a / 3 - 1) * 0.5f * size.y, 0);
+				Vector3 s = transform.lossyScale;
+				Quaternion r = transform.rotation;
+				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, 0), max = new Vector3(float.MinValue, float.MinValue, 0);
+				for (int i = 0; i < 4; i++)
+				{
+					Vector3 corner = offset + new Vector3((i % 2 - 0.5f) * size.x, (i / 2 - 0.5f) * size.y, 0);
+					Vector3 p = r * new Vector3(corner.x * s.x, corner.y * s.y, 0);
+					min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), 0);
+					max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), 0);
+				}
+				return new Bounds(pos + (min + max) * 0.5f, max - min);
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+}
+
+namespace UnityEngine.Rendering
+{
+	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}
