@@ -40,8 +40,10 @@ namespace UnityEngine
 
 	public class TextMesh : Component
 	{
-		// fixed metrics: a character is this share of the font size wide, a line one font size high
+		// fixed metrics: a line is a tenth of a world unit per font-size unit (at characterSize 1),
+		// a character this share of the line high
 		public const float CharacterWidth = 0.6f;
+		public const float UnitsPerFontSize = 0.1f;
 
 		public string text = string.Empty;
 		public Font font;
@@ -60,7 +62,7 @@ namespace UnityEngine
 			string[] lines = (richText ? Regex.Replace(text, "<[^>]*>", string.Empty) : text).Split('\n');
 			int longest = 0;
 			foreach (string line in lines) longest = Mathf.Max(longest, line.Length);
-			float size = fontSize * characterSize;
+			float size = fontSize * characterSize * UnitsPerFontSize;
 			return new Vector2(longest * size * CharacterWidth, lines.Length * size * lineSpacing);
 		}
 	}
