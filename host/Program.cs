@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using JalneRen;
 using UnityEngine;
 
@@ -46,8 +45,8 @@ static class Program
 				case "up": Touch(FTouchPhase.Ended, a); break;
 				case "tap": Touch(FTouchPhase.Began, a); Touch(FTouchPhase.Ended, a); break;
 				case "hold": Touch(FTouchPhase.Began, a); Frames(Seconds(a[3])); Touch(FTouchPhase.Ended, a); break;
-				case "gui": GUILayout.QueueClick(line.Substring(line.IndexOf(' ') + 1)); Frames(1); break;
-				case "field": GUILayout.QueueEdit(int.Parse(a[1]), string.Join(" ", a.Skip(2))); Frames(1); break;
+				case "gui": GUILayout.QueueClick(Rest(line, 1)); Frames(1); break;
+				case "field": GUILayout.QueueEdit(int.Parse(a[1]), Rest(line, 2)); Frames(1); break;
 				case "screen": PrintScreen(); break;
 				case "status":
 					Console.WriteLine("state " + (GameStates)BallBlastGame.instance.state + ", score " + Stats.instance.scoreGame
@@ -56,6 +55,13 @@ static class Program
 				default: Console.WriteLine("unknown command: " + a[0]); break;
 			}
 		}
+	}
+
+	// The line after its first n words, spaces inside kept.
+	static string Rest(string line, int n)
+	{
+		string[] parts = line.Trim().Split(' ', n + 1, StringSplitOptions.RemoveEmptyEntries);
+		return parts.Length > n ? parts[n] : string.Empty;
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

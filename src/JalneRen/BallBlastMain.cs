@@ -26,7 +26,6 @@ namespace JalneRen
 		{
 			Futile.instance = gameObject.AddComponent<Futile>();
 			FutileParams fparams = new FutileParams(false, false, true, false);
-			fparams.origin = new Vector2(0.5f, 0.5f);
 			Futile.instance.Init(fparams);
 
 			Futile.AddStage(stageBackground = new FStage("Background"));
