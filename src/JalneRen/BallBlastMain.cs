@@ -71,6 +71,7 @@ namespace JalneRen
 			TextManager.GetInstance().LoadLanguage(language);
 
 			BallBlastGame.instance.Init(stageGame);
+			Background.instance.UpdateColors();
 		}
 
 		void Update()

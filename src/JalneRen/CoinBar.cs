@@ -202,5 +202,13 @@ namespace JalneRen
 				}
 			}
 		}
+
+		/// <summary>
+		/// Lower edge of the bar once shown; the heart bar sits under it.
+		/// </summary>
+		public float openBottomY
+		{
+			get { return _openY - _background.height * 0.5f; }
+		}
 	}
 }

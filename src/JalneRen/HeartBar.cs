@@ -43,7 +43,7 @@ namespace JalneRen
 			_button.SignalRelease += HandleButtonRelease;
 
 			x = Core.guiHalfWidth - Defines.GUI_SPACING * 3f;
-			_openY = Core.guiHalfHeight - Core.safeAreaTop - Defines.GUI_SPACING * 4f - _size * 2.5f;
+			_openY = CoinBar.instance.openBottomY - Defines.GUI_SPACING * 1.5f - _size * 0.5f;
 			_closedY = Core.guiHalfHeight + _size * 4f;
 			y = _closedY;
 			isVisible = false;
