@@ -9,7 +9,7 @@ namespace JalneRen
 	/// (Core.coinCollectX/Y); while autoUpdateBalance is off the shown balance only grows as they
 	/// land, otherwise it follows Stats every frame.
 	/// </summary>
-	public class CoinBar : FContainer
+	public class CoinBar : SlideInBar
 	{
 		private class FlyingCoin
 		{
@@ -32,13 +32,6 @@ namespace JalneRen
 		private float _iconSize;
 		private long _balance = -1;
 		private List<FlyingCoin> _flyingCoins = new List<FlyingCoin>();
-
-		private bool _showing;
-		private float _showProgress;
-		private float _showSpeed;
-		private float _showDelay;
-		private float _openY;
-		private float _closedY;
 
 		public CoinBar()
 		{
@@ -84,20 +77,9 @@ namespace JalneRen
 			}
 		}
 
-		/// <summary>
-		/// Slides the bar in after delay seconds, taking 1/speed seconds; a huge speed shows it at
-		/// once. Does nothing while it is already shown.
-		/// </summary>
 		public void ShowCoin(float speed, float delay)
 		{
-			if (_showing)
-			{
-				return;
-			}
-			_showing = true;
-			_showSpeed = speed;
-			_showDelay = delay;
-			_showProgress = 0;
+			SlideIn(speed, delay);
 		}
 
 		/// <summary>
@@ -163,19 +145,7 @@ namespace JalneRen
 
 		private void Update()
 		{
-			if (_showing && _showProgress < 1)
-			{
-				if (_showDelay > 0)
-				{
-					_showDelay -= Core.time;
-				}
-				else
-				{
-					isVisible = true;
-					_showProgress = Mathf.Min(1, _showProgress + Core.time * _showSpeed);
-					y = NMMath.Lerp(_closedY, _openY, NMMath.EaseOutBack(_showProgress));
-				}
-			}
+			UpdateSlide();
 
 			if (autoUpdateBalance)
 			{

@@ -6,7 +6,7 @@ namespace JalneRen
 	/// Extra lives held (Stats.heartsBalance), under the coin bar on the tabs stage. A tap while
 	/// the menu is open and no dialog is up starts the extra-lives purchase.
 	/// </summary>
-	public class HeartBar : FContainer
+	public class HeartBar : SlideInBar
 	{
 		private static HeartBar _instance;
 
@@ -16,13 +16,6 @@ namespace JalneRen
 		private FButton _button;
 		private float _size;
 		private long _hearts = -1;
-
-		private bool _showing;
-		private float _showProgress;
-		private float _showSpeed;
-		private float _showDelay;
-		private float _openY;
-		private float _closedY;
 
 		public HeartBar()
 		{
@@ -67,20 +60,9 @@ namespace JalneRen
 			}
 		}
 
-		/// <summary>
-		/// Slides the bar in after delay seconds, taking 1/speed seconds. Does nothing while it is
-		/// already shown.
-		/// </summary>
 		public void ShowHearts(float speed, float delay)
 		{
-			if (_showing)
-			{
-				return;
-			}
-			_showing = true;
-			_showSpeed = speed;
-			_showDelay = delay;
-			_showProgress = 0;
+			SlideIn(speed, delay);
 		}
 
 		private void HandleButtonRelease(FButton button)
@@ -126,19 +108,7 @@ namespace JalneRen
 
 		private void Update()
 		{
-			if (_showing && _showProgress < 1)
-			{
-				if (_showDelay > 0)
-				{
-					_showDelay -= Core.time;
-				}
-				else
-				{
-					isVisible = true;
-					_showProgress = Mathf.Min(1, _showProgress + Core.time * _showSpeed);
-					y = NMMath.Lerp(_closedY, _openY, NMMath.EaseOutBack(_showProgress));
-				}
-			}
+			UpdateSlide();
 
 			UpdateHearts();
 			_heart.scale = NMMath.Merge(_heart.scale, 1, 10 * Core.time);
