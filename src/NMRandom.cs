@@ -13,10 +13,10 @@ public static class NMRandom
 		return min + (float)_random.NextDouble() * (max - min);
 	}
 
-	/// <summary>An int from min to max, both included.</summary>
+	/// <summary>An int from min up to, not including, max (min when the range is empty).</summary>
 	public static int Range(int min, int max)
 	{
-		return max <= min ? min : _random.Next(min, max + 1);
+		return max <= min ? min : _random.Next(min, max);
 	}
 
 	/// <summary>An int from 0 up to, not including, max.</summary>
