@@ -41,7 +41,6 @@ public class FSpacer : FContainer {
 	}
 
 	public new void AddChild (FNode node) {
-		_staticChildren.Remove(node);
 		base.AddChild(node);
 		if(autoUpdate)
 			UpdatePositions();
@@ -56,7 +55,7 @@ public class FSpacer : FContainer {
 			_staticChildren.Add(node);
 	}
 
-	public virtual void HandleUpdate () {
+	public void HandleUpdate () {
 		if(autoUpdate)
 			UpdatePositions();
 	}

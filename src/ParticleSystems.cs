@@ -41,8 +41,8 @@ public enum ColorTypes {
 /// One source of particles. Its fields are set by the Effects.InitEmitter_* methods. A variance
 /// gives a random spread of ± that amount. emissionRate particles a second are made while it
 /// runs, at most maxParticles alive at once; it stops after duration seconds (-1: never) or when
-/// killed, and goes back to its system when its last particle is gone. Fields are not reset on
-/// reuse.
+/// killed, and goes back to its system when its last particle is gone. Its settings are not reset
+/// on reuse.
 /// </summary>
 public class ParticleEmitter {
 	public ParticleTypes emitterType;
@@ -118,7 +118,7 @@ public class ParticleEmitter {
 			p.origin += new Vector2(Spread(sourcePositionVariance.x), Spread(sourcePositionVariance.y));
 		}
 		p.position = p.origin;
-		float radians = (angle + Spread(angleVariance)) * Mathf.Deg2Rad;
+		float radians = NMMath.DegreesToRadians(angle + Spread(angleVariance));
 		p.direction = new Vector2(Mathf.Cos(radians), Mathf.Sin(radians));
 		float particleSpeed = speed + Spread(speedVariance);
 		p.velocity = p.direction * particleSpeed;

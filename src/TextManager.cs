@@ -12,7 +12,7 @@ public class TextManager
 	public static string[] languageNames = { "English", "Svenska", "Deutsch" };
 
 	private static TextManager _instance;
-	private Dictionary<string, string> _texts = new Dictionary<string, string>();
+	private Dictionary<string, object> _texts;
 
 	public string language { get; private set; }
 
@@ -40,17 +40,17 @@ public class TextManager
 		}
 
 		TextAsset textAsset = (TextAsset)Resources.Load("Texts/" + lang, typeof(TextAsset));
-		_texts = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(textAsset.text);
+		_texts = MiniJsonExtensions.dictionaryFromJson(textAsset.text);
 		Resources.UnloadAsset(textAsset);
 		language = lang;
 	}
 
 	public string GetText(string key)
 	{
-		string text;
+		object text;
 		if (_texts.TryGetValue(key, out text))
 		{
-			return text;
+			return (string)text;
 		}
 		return key;
 	}

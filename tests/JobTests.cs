@@ -287,6 +287,12 @@ public class JobTests
 		Assert.True(s.WaitUntil(() => s.Shows("Error"), 3), "no error message");
 		s.Do("wait 5");
 		Assert.True(Session.OnScreen(s.Button("[Button_No_Ads]")), "no-ads offer gone though nothing was paid");
+
+		// Restore asks the store, which has nothing to give back.
+		s.TapButton("[Button_Settings]");
+		s.Do("wait 1");
+		Assert.Contains("restore purchases", s.TapButton("[Button_Restore]"));
+		Assert.True(Session.OnScreen(s.Button("[Button_No_Ads]")));
 	}
 
 	[Fact]

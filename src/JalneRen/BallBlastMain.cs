@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace JalneRen
@@ -62,12 +61,10 @@ namespace JalneRen
 			OfflineManager.instance.Load();
 			Core.gameMode = Stats.instance.levelModeEnabed ? GameModes.Levels : GameModes.Normal;
 
-			// The saved language, else the system's when there are texts for it, else the first.
+			// The saved language, else the system's; LoadLanguage takes the first for one without texts.
 			string language = Settings.instance.language;
 			if (string.IsNullOrEmpty(language))
 				language = JalneRenExternal.GetSystemLanguage();
-			if (Array.IndexOf(TextManager.languages, language) < 0)
-				language = TextManager.languages[0];
 			TextManager.GetInstance().LoadLanguage(language);
 
 			BallBlastGame.instance.Init(stageGame);

@@ -80,6 +80,11 @@ namespace JalneRen {
 						AddChild(buttonPrivacyInfo);
 						_subButtons.Add(buttonPrivacyInfo);
 
+						buttonRestore = NMButton.Create("Button_Round_Small");
+						_buttonRestoreBadge = buttonRestore.AddBadge("Button_Restore");
+						AddChild(buttonRestore);
+						_subButtons.Add(buttonRestore);
+
 						buttonSettings = NMButton.Create("Button_Round_Small");
 						_buttonSettingsBadge = buttonSettings.AddBadge("Button_Settings");
 						AddChild(buttonSettings);

@@ -30,7 +30,7 @@ namespace JalneRen {
 		}
 		
 		private void Update() {
-			_time = Mathf.Repeat(_time + Time.deltaTime, _frameCount * _frameTime + _pauseTime);
+			_time = RXMath.Mod(_time + Time.deltaTime, _frameCount * _frameTime + _pauseTime);
 			
 			int frame = (int)(_time / _frameTime);
 			if(frame < _frameCount) {

@@ -49,10 +49,6 @@ namespace JalneRen {
 			get { return _sprite.width; }
 		}
 		
-		public float height {
-			get { return _sprite.height; }
-		}
-		
 		private long price {
 			get {
 				switch(_mode) {

@@ -25,9 +25,7 @@ namespace JalneRen
 
 		public bool autoUpdateBalance = true;
 
-		private FSliceSprite _background;
 		private CoinSprite _icon;
-		private NMLabel _label;
 		private float _iconScale = 0.5f;
 		private float _iconSize;
 		private long _balance = -1;
@@ -35,9 +33,6 @@ namespace JalneRen
 
 		public CoinBar()
 		{
-			_background = new FSliceSprite("Shadow", 10f, 10f, 10f, 10f, 10f, 10f);
-			AddChild(_background);
-
 			_icon = new CoinSprite();
 			_icon.coinValue = 1;
 			_icon.scale = _iconScale;
@@ -45,23 +40,15 @@ namespace JalneRen
 			_icon.x = -_iconSize * 0.5f;
 			AddChild(_icon);
 
-			_label = new NMLabel(Assets.font, "0", Defines.textFontSize);
-			_label.shouldDestroyOnRemoveFromStage = false;
-			AddChild(_label);
-
-			x = Core.guiHalfWidth - Defines.GUI_SPACING * 3f;
 			_openY = Core.guiHalfHeight - Core.safeAreaTop - Defines.GUI_SPACING * 2f - _iconSize;
 			_closedY = Core.guiHalfHeight + _iconSize * 2f;
 			y = _closedY;
-			isVisible = false;
 
 			Core.coinCollectX = x + _icon.x;
 			Core.coinCollectY = _openY;
 
 			BallBlastMain.stageTabs.AddChild(this);
 			ListenForUpdate(Update);
-			ThemeManager.instance.ThemeSwitched += UpdateColors;
-			UpdateColors();
 			UpdateBalance(Stats.instance.coinsBalance);
 		}
 
@@ -128,19 +115,7 @@ namespace JalneRen
 				return;
 			}
 			_balance = balance;
-			_label.text = _balance.ToSimpleK();
-
-			// The icon's right edge sits at x 0; label and background grow to the left.
-			_label.x = -_iconSize - Defines.GUI_SPACING - _label.width * 0.5f;
-			_background.width = _iconSize + Defines.GUI_SPACING * 3f + _label.width;
-			_background.height = _iconSize + Defines.GUI_SPACING;
-			_background.x = Defines.GUI_SPACING - _background.width * 0.5f;
-		}
-
-		private void UpdateColors()
-		{
-			_background.color = ThemeManager.instance.shadowColor;
-			_label.color = ThemeManager.instance.textColor;
+			SetText(_balance.ToSimpleK(), _iconSize);
 		}
 
 		private void Update()

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 namespace JalneRen
@@ -22,12 +21,8 @@ namespace JalneRen
 
 		private void Update()
 		{
-			// The panel fills its colour list after making this helper, so the first values are
-			// taken here as the ones already applied.
-			if (_popUp.colors == null)
-			{
-				return;
-			}
+			// The panel fills its colour list after making this helper, so the first frame takes its
+			// values as the ones already applied.
 			if (_applied == null)
 			{
 				_applied = (string[])_popUp.colors.Clone();
@@ -45,10 +40,9 @@ namespace JalneRen
 				_applied[i] = text;
 
 				Color color;
-				FieldInfo field = typeof(ThemeManager).GetField(_popUp.colorNames[i]);
-				if (field != null && ThemeManager.HexToColor(text, out color))
+				if (ThemeManager.HexToColor(text, out color))
 				{
-					field.SetValue(ThemeManager.instance, color);
+					typeof(ThemeManager).GetField(_popUp.colorNames[i]).SetValue(ThemeManager.instance, color);
 					changed = true;
 				}
 			}

@@ -96,8 +96,8 @@ namespace JalneRen {
 		/// </summary>
 		protected void AddCornerCloseButton() {
 			_buttonClose = NMButton.Create("Button_Close");
-			_buttonClose.x = _dialogBackground.width * 0.5f - _buttonClose.sprite.width * 1f;
-			_buttonClose.y = _dialogBackground.height * 0.5f - _buttonClose.sprite.height * 1f;
+			_buttonClose.x = _dialogBackground.width * 0.5f - _buttonClose.sprite.width;
+			_buttonClose.y = _dialogBackground.height * 0.5f - _buttonClose.sprite.height;
 			AddChild(_buttonClose);
 			
 			UpdateDialogColor();
@@ -134,15 +134,6 @@ namespace JalneRen {
 			
 			if(_buttonClose != null)
 				_buttonClose.SetColors(ThemeManager.instance.buttonColor, ThemeManager.instance.buttonColor);
-		}
-	}
-	
-	public static class NMLabelExtensions {
-		/// <summary>
-		/// Breaks the label's text into lines no wider than maxWidth (see Effects.WrapToFitWidth).
-		/// </summary>
-		public static void WrapToFitWidth(this NMLabel label, float maxWidth) {
-			Effects.WrapToFitWidth(label, maxWidth);
 		}
 	}
 }

@@ -146,7 +146,6 @@ namespace JalneRen {
 				SwitchToTheme(_scrollList.selectedSpacer as ThemeView);
 				
 				Hide(DialogAnimations.SlideUp);
-				_lastPressedButtonData = button.data;
 			} else if(button == _buttonRandom) {
 				Settings.instance.randomizeTheme = !Settings.instance.randomizeTheme;
 				Settings.instance.Save();

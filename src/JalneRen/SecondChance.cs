@@ -14,26 +14,25 @@ namespace JalneRen
 		public event SecondChanceEventHandler SecondChanceDeclined;
 
 		public SecondChanceResult secondChanceResult;
-		public float offerTime = 5f;
+
+		private const float _offerTime = 5f;
 
 		private static SecondChance _instance;
 
-		private FSprite _cover;
 		private FSpacer _spacer;
 		private FLabel _timerLabel;
 		private NMButton _buttonVideo;
 		private NMButton _buttonLife;
-		private NMButton _buttonDecline;
 		private float _timer;
 
 		public SecondChance()
 		{
-			_cover = new FSprite("Blank");
-			_cover.width = Futile.screen.width * 1.5f;
-			_cover.height = Futile.screen.height * 1.5f;
-			_cover.color = Color.black;
-			_cover.alpha = 0.5f;
-			AddChild(_cover);
+			FSprite cover = new FSprite("Blank");
+			cover.width = Futile.screen.width * 1.5f;
+			cover.height = Futile.screen.height * 1.5f;
+			cover.color = Color.black;
+			cover.alpha = 0.5f;
+			AddChild(cover);
 		}
 
 		public static SecondChance instance
@@ -92,13 +91,12 @@ namespace JalneRen
 				AddButton(_buttonLife, ThemeManager.instance.buttonRetryColor);
 			}
 
-			_buttonDecline = NMButton.CreateWithLabel("Button", Assets.font, Defines.buttonFontSize,
-				ThemeManager.instance.buttonTextColor, TextManager.GetInstance().GetText("NO_THANKS"), Defines.buttonTextOffset);
-			AddButton(_buttonDecline, ThemeManager.instance.buttonColor);
+			AddButton(NMButton.CreateWithLabel("Button", Assets.font, Defines.buttonFontSize,
+				ThemeManager.instance.buttonTextColor, TextManager.GetInstance().GetText("NO_THANKS"), Defines.buttonTextOffset), ThemeManager.instance.buttonColor);
 
 			_spacer.UpdatePositions();
 
-			_timer = offerTime;
+			_timer = _offerTime;
 			UpdateTimerLabel();
 			if (!isOnStage)
 			{
@@ -116,11 +114,6 @@ namespace JalneRen
 
 		private void HandleButtonRelease(FButton button)
 		{
-			if (!isOnStage)
-			{
-				return;
-			}
-
 			if (button == _buttonVideo)
 			{
 				secondChanceResult = SecondChanceResult.Watch_Ad;

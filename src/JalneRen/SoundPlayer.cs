@@ -8,7 +8,7 @@ namespace JalneRen {
 	/// whose volume SetVolume changes (0 mutes it).
 	/// </summary>
 	public class SoundPlayer {
-		public const string GROUP_FX = "Sound FXs";
+		private const string GROUP_FX = "Sound FXs";
 
 		private static SoundPlayer _instance;
 		public static SoundPlayer instance {

@@ -49,11 +49,12 @@ namespace JalneRen
 		public Color ballColor4;
 		public Color ballColor5;
 
-		public float switchTime = 0.5f;
+		private const float _switchTime = 0.5f;
 
 		private static ThemeManager _instance;
 		private static FieldInfo[] _themeFields = typeof(Theme).GetFields();
-		private static FieldInfo[] _fields;
+		// ThemeManager's field of the same name for each of Theme's.
+		private static FieldInfo[] _fields = Array.ConvertAll(_themeFields, field => typeof(ThemeManager).GetField(field.Name));
 
 		private Dictionary<string, Theme> _themes = new Dictionary<string, Theme>();
 		private Theme _from;
@@ -75,24 +76,19 @@ namespace JalneRen
 
 		private void Init()
 		{
-			_fields = new FieldInfo[_themeFields.Length];
-			for (int i = 0; i < _themeFields.Length; i++)
-			{
-				_fields[i] = typeof(ThemeManager).GetField(_themeFields[i].Name);
-			}
-
 			TextAsset textAsset = (TextAsset)Resources.Load("Data/ThemeColors", typeof(TextAsset));
-			var data = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(textAsset.text);
+			Dictionary<string, object> data = MiniJsonExtensions.dictionaryFromJson(textAsset.text);
 			Resources.UnloadAsset(textAsset);
 
 			foreach (var themePair in data)
 			{
+				Dictionary<string, object> colors = (Dictionary<string, object>)themePair.Value;
 				Theme theme = new Theme();
 				foreach (FieldInfo field in _themeFields)
 				{
 					Color color;
-					string hex;
-					if (themePair.Value.TryGetValue(field.Name, out hex) && HexToColor(hex, out color))
+					object hex;
+					if (colors.TryGetValue(field.Name, out hex) && HexToColor((string)hex, out color))
 					{
 						field.SetValue(theme, color);
 					}
@@ -119,7 +115,7 @@ namespace JalneRen
 
 		/// <summary>
 		/// Makes the theme the active one in the settings and moves the colours to it, at once or
-		/// blended over switchTime seconds from the colours shown right now.
+		/// blended over _switchTime seconds from the colours shown right now.
 		/// </summary>
 		public void SwitchToTheme(string themeId, bool instant)
 		{
@@ -149,7 +145,7 @@ namespace JalneRen
 				return;
 			}
 
-			_progress = Mathf.Min(1, _progress + Time.deltaTime / switchTime);
+			_progress = Mathf.Min(1, _progress + Time.deltaTime / _switchTime);
 			SetColors(_from, _to, NMMath.Sig_curve(_progress));
 			ColorsChanged();
 		}
@@ -196,9 +192,13 @@ namespace JalneRen
 
 			if (hex.Length == 6)
 			{
-				value = (value << 8) | 0xFF;
+				color = RXColor.GetColorFromHex(value);
 			}
-			color = new Color((value >> 24) / 255f, ((value >> 16) & 0xFF) / 255f, ((value >> 8) & 0xFF) / 255f, (value & 0xFF) / 255f);
+			else
+			{
+				color = RXColor.GetColorFromHex(value >> 8);
+				color.a = (value & 0xFF) / 255f;
+			}
 			return true;
 		}
 	}
