@@ -8,10 +8,9 @@ using UnityEngine;
 
 public class FAtlas
 {
-	public string name;
 	public Vector2 textureSize;
 
-	public FAtlas(string name, Vector2 textureSize) { this.name = name; this.textureSize = textureSize; }
+	public FAtlas(Vector2 textureSize) { this.textureSize = textureSize; }
 }
 
 public class FAtlasElement
@@ -29,11 +28,10 @@ public class FAtlasElement
 
 public class FFont
 {
-	public string name;
 	public float lineHeight;
 	FAtlasElement _glyph;
 
-	public FFont(string name, float lineHeight, FAtlasElement glyph) { this.name = name; this.lineHeight = lineHeight; _glyph = glyph; }
+	public FFont(float lineHeight, FAtlasElement glyph) { this.lineHeight = lineHeight; _glyph = glyph; }
 
 	// Every printable character has a (blank) glyph.
 	public FAtlasElement GetElementForChar(char c) { return char.IsControl(c) ? null : _glyph; }
@@ -43,7 +41,7 @@ public class FAtlasManager
 {
 	const float DefaultElementSize = 64f, DefaultLineHeight = 40f;
 
-	FAtlas _atlas = new FAtlas("Blank", new Vector2(2048, 2048));
+	FAtlas _atlas = new FAtlas(new Vector2(2048, 2048));
 	Dictionary<string, FAtlasElement> _elements = new Dictionary<string, FAtlasElement>();
 	Dictionary<string, FFont> _fonts = new Dictionary<string, FFont>();
 	Dictionary<string, float[]> _sizes;
@@ -82,7 +80,7 @@ public class FAtlasManager
 		int i = fontName.Length;
 		while (i > 0 && char.IsDigit(fontName[i - 1])) i--;
 		float lineHeight = i < fontName.Length ? float.Parse(fontName.Substring(i)) : DefaultLineHeight;
-		font = new FFont(fontName, lineHeight, GetElementWithName(fontName));
+		font = new FFont(lineHeight, GetElementWithName(fontName));
 		_fonts[fontName] = font;
 		return font;
 	}

@@ -83,14 +83,9 @@ public class FContainer : FNode
 
 public class FStage : FContainer
 {
-	public string name;
 	bool _isFacetsChangeNeeded = true;
 
-	public FStage(string name)
-	{
-		this.name = name;
-		_stage = this;
-	}
+	public FStage(string name) { _stage = this; }
 
 	// Asks for facets to be handed out again on the next redraw.
 	public void HandleFacetsChanged() { _isFacetsChangeNeeded = true; }

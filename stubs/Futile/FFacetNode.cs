@@ -5,24 +5,19 @@ using UnityEngine;
 
 public class FFacetType
 {
-	public static readonly FFacetType Quad = new FFacetType("Quad", 4);
-	public static readonly FFacetType Triangle = new FFacetType("Triangle", 3);
+	public static readonly FFacetType Quad = new FFacetType(4);
+	public static readonly FFacetType Triangle = new FFacetType(3);
 
-	public string name;
 	public int vertexCount;
 
-	public FFacetType(string name, int vertexCount) { this.name = name; this.vertexCount = vertexCount; }
+	public FFacetType(int vertexCount) { this.vertexCount = vertexCount; }
 }
 
 public class FShader
 {
-	public static readonly FShader Basic = new FShader("Basic");
-	public static readonly FShader Additive = new FShader("Additive");
-	public static readonly FShader SolidColored = new FShader("SolidColored");
-
-	public string name;
-
-	public FShader(string name) { this.name = name; }
+	public static readonly FShader Basic = new FShader();
+	public static readonly FShader Additive = new FShader();
+	public static readonly FShader SolidColored = new FShader();
 }
 
 public class FRenderLayer

@@ -5,7 +5,7 @@ using UnityEngine;
 public class FGameObjectNode : FNode
 {
 	protected GameObject _gameObject;
-	protected bool _shouldLinkPosition, _shouldLinkRotation, _shouldLinkScale;
+	protected bool _shouldLinkRotation, _shouldLinkScale;
 	public bool shouldDestroyOnRemoveFromStage = true;
 
 	public FGameObjectNode() { }
@@ -13,20 +13,18 @@ public class FGameObjectNode : FNode
 	protected void Init(GameObject gameObject, bool shouldLinkPosition, bool shouldLinkRotation, bool shouldLinkScale)
 	{
 		_gameObject = gameObject;
-		_shouldLinkPosition = shouldLinkPosition;
 		_shouldLinkRotation = shouldLinkRotation;
 		_shouldLinkScale = shouldLinkScale;
 		UpdateGameObject();
 	}
 
-	// The GameObject follows the node's global position, rotation and scale at once, so sizes
-	// measured on it (renderer bounds) are current.
+	// The GameObject follows the node's global rotation and scale at once, so sizes measured on it
+	// (renderer bounds) are current. Nothing reads its position, so that is not kept.
 	protected void UpdateGameObject()
 	{
 		if (_gameObject == null) return;
 		FMatrix m = GetGlobalMatrix();
 		Transform t = _gameObject.transform;
-		if (_shouldLinkPosition) t.localPosition = new Vector3(m.tx, m.ty, 0);
 		if (_shouldLinkScale) t.localScale = new Vector3(m.GetScaleX(), m.GetScaleY(), 1);
 		if (_shouldLinkRotation)
 		{

@@ -28,7 +28,7 @@ public class FLabel : FNode
 
 	public string text { get { return _text; } set { _text = value; UpdateTextRect(); } }
 	public virtual Color color { get { return _color; } set { _color = value; _isAlphaDirty = true; } }
-	public float anchorX { get { return _anchorX; } set { _anchorX = value; UpdateTextRect(); } }
+	public float anchorX { get { return _anchorX; } }
 	public float anchorY { get { return _anchorY; } set { _anchorY = value; UpdateTextRect(); } }
 
 	// The text's box around the anchor, in local space (scale not applied).

@@ -107,12 +107,11 @@ public class FSprite : FFacetNode
 	public Rect textureRect { get { return _textureRect; } }
 }
 
-// Stretches to a set size; the insets (top, right, bottom, left) are the border that keeps its
-// size. It fills one quad over the whole area.
+// Stretches to a set size. It fills one quad over the whole area, so the insets (top, right,
+// bottom, left: the border that would keep its size) are not kept.
 public class FSliceSprite : FSprite
 {
 	protected float _width, _height;
-	protected float _insetTop, _insetRight, _insetBottom, _insetLeft;
 
 	public FSliceSprite(string elementName, float width, float height, float insetTop, float insetRight, float insetBottom, float insetLeft)
 		: this(Futile.atlasManager.GetElementWithName(elementName), width, height, insetTop, insetRight, insetBottom, insetLeft) { }
@@ -121,7 +120,6 @@ public class FSliceSprite : FSprite
 	{
 		_width = width;
 		_height = height;
-		_insetTop = insetTop; _insetRight = insetRight; _insetBottom = insetBottom; _insetLeft = insetLeft;
 		_localVertices = new Vector2[4];
 		Init(FFacetType.Quad, element, 1);
 		_isAlphaDirty = true;

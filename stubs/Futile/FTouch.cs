@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum FTouchPhase { Began, Moved, Ended, Canceled }
+public enum FTouchPhase { Began, Moved, Ended }
 
 public struct FTouch
 {
@@ -66,8 +66,7 @@ public class FTouchManager
 		{
 			if (touch.phase == FTouchPhase.Moved) { target.HandleSingleTouchMoved(touch); return; }
 			_capturedTarget = null;
-			if (touch.phase == FTouchPhase.Ended) target.HandleSingleTouchEnded(touch);
-			else target.HandleSingleTouchCanceled(touch);
+			target.HandleSingleTouchEnded(touch);
 		}
 	}
 

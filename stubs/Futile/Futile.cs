@@ -4,9 +4,8 @@
 // redraws (which only refreshes matrices and vertex arrays: nothing is drawn).
 //
 // Start pattern:  Futile.instance = gameObject.AddComponent<Futile>();
-//                 FutileParams fparams = new FutileParams(true, true, false, false);
-//                 fparams.AddResolutionLevel(...); fparams.origin = new Vector2(0.5f, 0.5f);
-//                 Futile.instance.Init(fparams);  Futile.AddStage(new FStage("name"));
+//                 Futile.instance.Init(new FutileParams(false, false, true, false));
+//                 Futile.AddStage(new FStage("name"));
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,18 +15,11 @@ public class FutileException : Exception
 	public FutileException(string message) : base(message) { }
 }
 
+// There is no art to pick a resolution for, so points are pixels (displayScale and resourceScale
+// stay 1); the orientations have no meaning without a device.
 public class FutileParams
 {
-	// Where stage (0,0) sits on the screen, as fractions of its size. Touches and the stages
-	// here work in stage points, so nothing reads it back.
-	public Vector2 origin = new Vector2(0.5f, 0.5f);
-
-	// The orientations have no meaning without a device.
 	public FutileParams(bool supportsLandscapeLeft, bool supportsLandscapeRight, bool supportsPortrait, bool supportsPortraitUpsideDown) { }
-
-	// Accepted for the start's sake: there is no art to pick a resolution for, so points are pixels
-	// (displayScale and resourceScale stay 1).
-	public void AddResolutionLevel(float maxLength, float displayScale, float resourceScale, string resourceSuffix) { }
 }
 
 // Screen size in points (from UnityEngine.Screen). Stage coordinates have (0,0) at the screen

@@ -8,24 +8,17 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Infinity = float.PositiveInfinity;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-		public static float Round(float f) { return (float)Math.Round(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
@@ -34,35 +27,31 @@ namespace UnityEngine
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
-		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-
 		// goes 0 -> length -> 0 as t grows
 		public static float PingPong(float t, float length)
 		{
-			t = Repeat(t, length * 2f);
-			return length - Abs(t - length);
+			float cycle = length * 2f, p = t % cycle;
+			if (p < 0f) p += cycle;
+			return p <= length ? p : cycle - p;
 		}
 
-		// critically damped spring toward target, speed capped at maxSpeed
+		// A critically damped spring (its rate set by smoothTime) moves current toward target over
+		// deltaTime; the spring pulls over at most maxSpeed * smoothTime, and it stops at the target
+		// rather than pass it.
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
 			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float k = omega * deltaTime;
-			float decay = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-			float maxChange = maxSpeed * smoothTime;
-			float change = Clamp(current - target, -maxChange, maxChange);
-			float goal = target;
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * decay;
-			float result = target + (change + temp) * decay;
-			if ((goal - current > 0f) == (result > goal))
+			float rate = 2f / smoothTime, reach = maxSpeed * smoothTime;
+			float offset = Clamp(current - target, -reach, reach), push = (currentVelocity + rate * offset) * deltaTime;
+			float fade = (float)Math.Exp(-rate * deltaTime);
+			float next = current - offset + (offset + push) * fade;
+			currentVelocity = (currentVelocity - rate * push) * fade;
+			if (target > current ? next >= target : next <= target)
 			{
-				result = goal;
-				currentVelocity = deltaTime > 0f ? (result - goal) / deltaTime : 0f;
+				currentVelocity = 0f;
+				return target;
 			}
-			return result;
+			return next;
 		}
 	}
 }

@@ -30,9 +30,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
-
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 	}
 
 	public sealed class GameObject : Object
@@ -89,48 +86,14 @@ namespace UnityEngine
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 	}
 
+	// a transform here has no parent, so its world values are its local ones
 	public class Transform : Component
 	{
-		Transform _parent;
-
-		public Vector3 localPosition = Vector3.zero;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
-		public Transform parent { get { return _parent; } set { _parent = value; } }
-
-		public Vector3 lossyScale
-		{
-			get
-			{
-				if (_parent == null) return localScale;
-				Vector3 p = _parent.lossyScale;
-				return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z);
-			}
-		}
-
-		public Quaternion rotation
-		{
-			get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
-			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
-		}
-
-		public Vector3 position
-		{
-			get
-			{
-				if (_parent == null) return localPosition;
-				Vector3 s = _parent.lossyScale;
-				return _parent.position + _parent.rotation * new Vector3(localPosition.x * s.x, localPosition.y * s.y, localPosition.z * s.z);
-			}
-			set
-			{
-				if (_parent == null) { localPosition = value; return; }
-				Vector3 s = _parent.lossyScale;
-				Vector3 v = Quaternion.Inverse(_parent.rotation) * (value - _parent.position);
-				localPosition = new Vector3(v.x / s.x, v.y / s.y, v.z / s.z);
-			}
-		}
+		public Vector3 lossyScale { get { return localScale; } }
+		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 	}
 
 	// Awake, Start, Update, OnGUI and OnDestroy are found by name, private or public, as the engine does
@@ -165,9 +128,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Object> _toDestroy = new List<Object>();
 
-		// the last exception a behaviour threw (the engine logs it and carries on)
-		public static Exception lastException;
-
 		internal static void Add(MonoBehaviour b)
 		{
 			b.Bind();
@@ -181,11 +141,8 @@ namespace UnityEngine
 		{
 			if (method == null) return;
 			try { method(); }
-			catch (Exception e)
-			{
-				lastException = e;
-				Debug.LogError(e);
-			}
+			// the engine logs what a behaviour throws and carries on
+			catch (Exception e) { Debug.LogError(e); }
 		}
 
 		public static void RunFrame()

@@ -17,9 +17,9 @@ namespace UnityEngine.Analytics
 
 namespace UnityEngine.Purchasing
 {
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum PurchaseFailureReason { PurchasingUnavailable }
 
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum InitializationFailureReason { }
 }
 
 namespace UnityEngine.UI

@@ -1,24 +1,17 @@
 // Stand-in for the host engine's text drawing: TextMesh, Renderer/MeshRenderer, Material, Font, Bounds,
 // TextAnchor, TextAlignment and Rendering.ShadowCastingMode. Nothing is drawn; the renderer's bounds
-// measure the text with fixed per-character metrics.
+// measure the text's size with fixed per-character metrics.
 using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { MiddleCenter }
 
-	public enum TextAlignment { Left, Center, Right }
+	public enum TextAlignment { Left, Center }
 
 	public struct Bounds
 	{
-		public Vector3 center;
 		public Vector3 size;
-
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-
-		public Vector3 extents { get { return size * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
 	}
 
 	public class Material : Object
@@ -31,7 +24,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font() : this("Font") { }
 		public Font(string name) { this.name = name; material = new Material(); material.name = name; }
 
 		public Material material { get; set; }
@@ -50,7 +42,7 @@ namespace UnityEngine
 		public int fontSize;
 		public float characterSize = 1f;
 		public float lineSpacing = 1f;
-		public TextAnchor anchor = TextAnchor.UpperLeft;
+		public TextAnchor anchor;
 		public TextAlignment alignment = TextAlignment.Left;
 		public bool richText = true;
 		public Color color = Color.white;
@@ -84,32 +76,26 @@ namespace UnityEngine
 				sharedMaterial = _material;
 				return _material;
 			}
-			set { _material = value; sharedMaterial = value; }
 		}
 
-		// world-space, axis-aligned box of the text, with the transform's scale and rotation
+		// world-space, axis-aligned size of the text's box, with the transform's scale and rotation
 		public Bounds bounds
 		{
 			get
 			{
-				Vector3 pos = transform.position;
 				TextMesh mesh = GetComponent<TextMesh>();
-				if (mesh == null) return new Bounds(pos, Vector3.zero);
+				if (mesh == null) return new Bounds();
 				Vector2 size = mesh.Measure();
-				int a = (int)mesh.anchor;
-				// offset of the box centre from the anchor point, in text space
-				Vector3 offset = new Vector3((1 - a % 3) * 0.5f * size.x, (a / 3 - 1) * 0.5f * size.y, 0);
 				Vector3 s = transform.lossyScale;
 				Quaternion r = transform.rotation;
 				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, 0), max = new Vector3(float.MinValue, float.MinValue, 0);
 				for (int i = 0; i < 4; i++)
 				{
-					Vector3 corner = offset + new Vector3((i % 2 - 0.5f) * size.x, (i / 2 - 0.5f) * size.y, 0);
-					Vector3 p = r * new Vector3(corner.x * s.x, corner.y * s.y, 0);
+					Vector3 p = r * new Vector3((i % 2 - 0.5f) * size.x * s.x, (i / 2 - 0.5f) * size.y * s.y, 0);
 					min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), 0);
 					max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), 0);
 				}
-				return new Bounds(pos + (min + max) * 0.5f, max - min);
+				return new Bounds { size = max - min };
 			}
 		}
 	}
@@ -121,5 +107,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ShadowCastingMode { Off }
 }
