@@ -29,12 +29,12 @@ public class FAtlasElement
 public class FFont
 {
 	public float lineHeight;
-	FAtlasElement _glyph;
+	FAtlasElement _blankGlyph;
 
-	public FFont(float lineHeight, FAtlasElement glyph) { this.lineHeight = lineHeight; _glyph = glyph; }
+	public FFont(float lineHeight, FAtlasElement glyph) { this.lineHeight = lineHeight; _blankGlyph = glyph; }
 
 	// Every printable character has a (blank) glyph.
-	public FAtlasElement GetElementForChar(char c) { return char.IsControl(c) ? null : _glyph; }
+	public FAtlasElement GetElementForChar(char c) { return char.IsControl(c) ? null : _blankGlyph; }
 }
 
 public class FAtlasManager
@@ -42,14 +42,14 @@ public class FAtlasManager
 	const float DefaultElementSize = 64f, DefaultLineHeight = 40f;
 
 	FAtlas _atlas = new FAtlas(new Vector2(2048, 2048));
-	Dictionary<string, FAtlasElement> _elements = new Dictionary<string, FAtlasElement>();
-	Dictionary<string, FFont> _fonts = new Dictionary<string, FFont>();
+	Dictionary<string, FAtlasElement> _madeElements = new Dictionary<string, FAtlasElement>();
+	Dictionary<string, FFont> _madeFonts = new Dictionary<string, FFont>();
 	Dictionary<string, float[]> _sizes;
 
 	public FAtlasElement GetElementWithName(string elementName)
 	{
 		FAtlasElement element;
-		if (_elements.TryGetValue(elementName, out element)) return element;
+		if (_madeElements.TryGetValue(elementName, out element)) return element;
 		if (_sizes == null)
 		{
 			TextAsset asset = (TextAsset)Resources.Load("Data/ElementSizes", typeof(TextAsset));
@@ -69,19 +69,19 @@ public class FAtlasManager
 		element.sourceRect = new Rect(0, 0, w, h);
 		element.sourceSize = new Vector2(w, h);
 		element.sourcePixelSize = new Vector2(w * Futile.resourceScale, h * Futile.resourceScale);
-		_elements[elementName] = element;
+		_madeElements[elementName] = element;
 		return element;
 	}
 
-	public FFont GetFontWithName(string fontName)
+	public FFont FontNamed(string fontName)
 	{
 		FFont font;
-		if (_fonts.TryGetValue(fontName, out font)) return font;
+		if (_madeFonts.TryGetValue(fontName, out font)) return font;
 		int i = fontName.Length;
 		while (i > 0 && char.IsDigit(fontName[i - 1])) i--;
 		float lineHeight = i < fontName.Length ? float.Parse(fontName.Substring(i)) : DefaultLineHeight;
 		font = new FFont(lineHeight, GetElementWithName(fontName));
-		_fonts[fontName] = font;
+		_madeFonts[fontName] = font;
 		return font;
 	}
 }

@@ -8,22 +8,22 @@ using UnityEngine;
 public class FButton : FContainer, FSingleTouchableInterface
 {
 	protected FSprite _sprite;
-	protected FAtlasElement _upElement, _downElement;
+	protected FAtlasElement _normalElement, _pressedElement;
 	protected Color _upColor = Futile.white, _downColor = Futile.white;
-	protected bool _shouldUseCustomColors;
+	protected bool _tintsSet;
 	protected bool _isTouchDown;
 	protected FLabel _label;
-	protected Rect _hitRect;
-	protected bool _hasCustomHitRect;
+	protected Rect _touchArea;
+	protected bool _touchAreaSet;
 
 	public event Action<FButton> SignalPress;
 	public event Action<FButton> SignalRelease;
 
-	public FButton(string upElementName, string downElementName = null)
+	public FButton(string normalElementName, string pressedElementName = null)
 	{
-		_upElement = Futile.atlasManager.GetElementWithName(upElementName);
-		_downElement = downElementName != null ? Futile.atlasManager.GetElementWithName(downElementName) : _upElement;
-		_sprite = new FSprite(_upElement);
+		_normalElement = Futile.atlasManager.GetElementWithName(normalElementName);
+		_pressedElement = pressedElementName != null ? Futile.atlasManager.GetElementWithName(pressedElementName) : _normalElement;
+		_sprite = new FSprite(_normalElement);
 		AddChild(_sprite);
 	}
 
@@ -31,8 +31,8 @@ public class FButton : FContainer, FSingleTouchableInterface
 	{
 		_upColor = upColor;
 		_downColor = downColor;
-		_shouldUseCustomColors = true;
-		UpdateLook();
+		_tintsSet = true;
+		ShowPressedState();
 	}
 
 	public FLabel AddLabel(string fontName, string text, Color color)
@@ -44,40 +44,40 @@ public class FButton : FContainer, FSingleTouchableInterface
 		return _label;
 	}
 
-	void UpdateLook()
+	void ShowPressedState()
 	{
-		_sprite.element = _isTouchDown ? _downElement : _upElement;
-		if (_shouldUseCustomColors) _sprite.color = _isTouchDown ? _downColor : _upColor;
+		_sprite.element = _isTouchDown ? _pressedElement : _normalElement;
+		if (_tintsSet) _sprite.color = _isTouchDown ? _downColor : _upColor;
 	}
 
-	bool IsTouchInside(FTouch touch) { return hitRect.Contains(GlobalToLocal(touch.position)); }
+	bool HitsButton(FTouch touch) { return hitRect.Contains(GlobalToLocal(touch.position)); }
 
 	public bool HandleSingleTouchBegan(FTouch touch)
 	{
-		if (!IsTouchInside(touch)) return false;
+		if (!HitsButton(touch)) return false;
 		_isTouchDown = true;
-		UpdateLook();
+		ShowPressedState();
 		if (SignalPress != null) SignalPress(this);
 		return true;
 	}
 
 	public void HandleSingleTouchMoved(FTouch touch)
 	{
-		bool inside = IsTouchInside(touch);
-		if (inside != _isTouchDown) { _isTouchDown = inside; UpdateLook(); }
+		bool inside = HitsButton(touch);
+		if (inside != _isTouchDown) { _isTouchDown = inside; ShowPressedState(); }
 	}
 
 	public void HandleSingleTouchEnded(FTouch touch)
 	{
 		_isTouchDown = false;
-		UpdateLook();
-		if (IsTouchInside(touch) && SignalRelease != null) SignalRelease(this);
+		ShowPressedState();
+		if (HitsButton(touch) && SignalRelease != null) SignalRelease(this);
 	}
 
 	public void HandleSingleTouchCanceled(FTouch touch)
 	{
 		_isTouchDown = false;
-		UpdateLook();
+		ShowPressedState();
 	}
 
 	public override void HandleAddedToStage()
@@ -89,7 +89,7 @@ public class FButton : FContainer, FSingleTouchableInterface
 	public override void HandleRemovedFromStage()
 	{
 		Futile.touchManager.RemoveSingleTouchTarget(this);
-		if (_isTouchDown) { _isTouchDown = false; UpdateLook(); }
+		if (_isTouchDown) { _isTouchDown = false; ShowPressedState(); }
 		base.HandleRemovedFromStage();
 	}
 
@@ -102,12 +102,12 @@ public class FButton : FContainer, FSingleTouchableInterface
 	{
 		get
 		{
-			if (_hasCustomHitRect) return _hitRect;
+			if (_touchAreaSet) return _touchArea;
 			Rect r = _sprite.textureRect;
 			float sx = _sprite.scaleX, sy = _sprite.scaleY;
 			float x0 = _sprite.x + r.x * sx, x1 = _sprite.x + r.xMax * sx, y0 = _sprite.y + r.y * sy, y1 = _sprite.y + r.yMax * sy;
 			return new Rect(Mathf.Min(x0, x1), Mathf.Min(y0, y1), Mathf.Abs(x1 - x0), Mathf.Abs(y1 - y0));
 		}
-		set { _hitRect = value; _hasCustomHitRect = true; }
+		set { _touchArea = value; _touchAreaSet = true; }
 	}
 }

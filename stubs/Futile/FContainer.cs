@@ -4,60 +4,60 @@ using System.Collections.Generic;
 
 public class FContainer : FNode
 {
-	protected List<FNode> _childNodes = new List<FNode>();
+	protected List<FNode> _children = new List<FNode>();
 
 	public FContainer() { }
 
-	public void AddChild(FNode node) { AddChildAtIndex(node, _childNodes.Count); }
+	public void AddChild(FNode node) { InsertChild(node, _children.Count); }
 
 	// Adding a node that is already a child only moves it in the draw order.
-	public void AddChildAtIndex(FNode node, int index)
+	public void InsertChild(FNode node, int index)
 	{
-		int oldIndex = _childNodes.IndexOf(node);
+		int oldIndex = _children.IndexOf(node);
 		if (oldIndex >= 0)
 		{
-			_childNodes.RemoveAt(oldIndex);
-			if (index > _childNodes.Count) index = _childNodes.Count;
-			_childNodes.Insert(index < 0 ? 0 : index, node);
+			_children.RemoveAt(oldIndex);
+			if (index > _children.Count) index = _children.Count;
+			_children.Insert(index < 0 ? 0 : index, node);
 			if (_stage != null) _stage.HandleFacetsChanged();
 			return;
 		}
-		node.HandleAddedToContainer(this);
-		if (index > _childNodes.Count) index = _childNodes.Count;
-		_childNodes.Insert(index < 0 ? 0 : index, node);
+		node.SetContainer(this);
+		if (index > _children.Count) index = _children.Count;
+		_children.Insert(index < 0 ? 0 : index, node);
 		if (_isOnStage)
 		{
-			node.SetStage(_stage);
+			node.AssignStage(_stage);
 			node.HandleAddedToStage();
 		}
 	}
 
-	public void RemoveChild(FNode node)
+	public void DetachChild(FNode node)
 	{
 		if (node.container != this) return;
 		if (node.isOnStage) node.HandleRemovedFromStage();
-		node.SetStage(null);
-		node.HandleRemovedFromContainer();
-		_childNodes.Remove(node);
+		node.AssignStage(null);
+		node.ClearContainer();
+		_children.Remove(node);
 	}
 
 	public void RemoveAllChildren()
 	{
-		List<FNode> children = new List<FNode>(_childNodes);
-		for (int i = 0; i < children.Count; i++) RemoveChild(children[i]);
+		List<FNode> children = new List<FNode>(_children);
+		for (int i = 0; i < children.Count; i++) DetachChild(children[i]);
 	}
 
-	public FNode GetChildAt(int index) { return _childNodes[index]; }
-	public int GetChildCount() { return _childNodes.Count; }
+	public FNode GetChildAt(int index) { return _children[index]; }
+	public int GetChildCount() { return _children.Count; }
 
 	public override void HandleAddedToStage()
 	{
 		base.HandleAddedToStage();
-		List<FNode> children = new List<FNode>(_childNodes);
+		List<FNode> children = new List<FNode>(_children);
 		for (int i = 0; i < children.Count; i++)
 		{
 			if (children[i].container != this || children[i].isOnStage) continue;
-			children[i].SetStage(_stage);
+			children[i].AssignStage(_stage);
 			children[i].HandleAddedToStage();
 		}
 	}
@@ -65,11 +65,11 @@ public class FContainer : FNode
 	public override void HandleRemovedFromStage()
 	{
 		base.HandleRemovedFromStage();
-		List<FNode> children = new List<FNode>(_childNodes);
+		List<FNode> children = new List<FNode>(_children);
 		for (int i = 0; i < children.Count; i++)
 		{
 			if (children[i].isOnStage) children[i].HandleRemovedFromStage();
-			children[i].SetStage(null);
+			children[i].AssignStage(null);
 		}
 	}
 
@@ -77,23 +77,23 @@ public class FContainer : FNode
 	{
 		bool wasDirty = _isMatrixDirty || _isAlphaDirty;
 		UpdateDepthMatrixAlpha(shouldForceDirty, shouldUpdateDepth);
-		for (int i = 0; i < _childNodes.Count; i++) _childNodes[i].Redraw(shouldForceDirty || wasDirty, shouldUpdateDepth);
+		for (int i = 0; i < _children.Count; i++) _children[i].Redraw(shouldForceDirty || wasDirty, shouldUpdateDepth);
 	}
 }
 
 public class FStage : FContainer
 {
-	bool _isFacetsChangeNeeded = true;
+	bool _facetsStale = true;
 
 	public FStage(string name) { _stage = this; }
 
 	// Asks for facets to be handed out again on the next redraw.
-	public void HandleFacetsChanged() { _isFacetsChangeNeeded = true; }
+	public void HandleFacetsChanged() { _facetsStale = true; }
 
 	public void Redraw()
 	{
-		bool facetsChanged = _isFacetsChangeNeeded;
-		_isFacetsChangeNeeded = false;
+		bool facetsChanged = _facetsStale;
+		_facetsStale = false;
 		Redraw(false, facetsChanged);
 	}
 }

@@ -8,9 +8,9 @@ public class FFacetType
 	public static readonly FFacetType Quad = new FFacetType(4);
 	public static readonly FFacetType Triangle = new FFacetType(3);
 
-	public int vertexCount;
+	public int verticesPerFacet;
 
-	public FFacetType(int vertexCount) { this.vertexCount = vertexCount; }
+	public FFacetType(int verticesPerFacet) { this.verticesPerFacet = verticesPerFacet; }
 }
 
 public class FShader
@@ -22,20 +22,20 @@ public class FShader
 
 public class FRenderLayer
 {
-	public FFacetType facetType;
-	public int facetCount;
+	public FFacetType kind;
+	public int capacity;
 	public Vector3[] vertices;
 	public Vector2[] uvs;
 	public Color[] colors;
 
-	public FRenderLayer(FFacetType facetType, int facetCount)
+	public FRenderLayer(FFacetType kind, int capacity)
 	{
-		this.facetType = facetType;
-		this.facetCount = facetCount;
-		int vertexCount = facetCount * facetType.vertexCount;
-		vertices = new Vector3[vertexCount];
-		uvs = new Vector2[vertexCount];
-		colors = new Color[vertexCount];
+		this.kind = kind;
+		this.capacity = capacity;
+		int total = capacity * kind.verticesPerFacet;
+		vertices = new Vector3[total];
+		uvs = new Vector2[total];
+		colors = new Color[total];
 	}
 
 	// Called after a node has written its vertices; there is no mesh to upload them to.
@@ -45,33 +45,33 @@ public class FRenderLayer
 public class FFacetNode : FNode
 {
 	protected FAtlas _atlas;
-	protected FFacetType _facetType;
-	protected int _numberOfFacetsNeeded;
+	protected FFacetType _facetKind;
+	protected int _facetTotal;
 	protected FRenderLayer _renderLayer;
 	protected int _firstFacetIndex = -1;
-	protected FShader _shader = FShader.Basic;
+	protected FShader _drawShader = FShader.Basic;
 	protected float _meshZ;
 
 	public FFacetNode() { }
 
-	protected void Init(FFacetType facetType, FAtlas atlas, int numberOfFacetsNeeded)
+	protected void Init(FFacetType kind, FAtlas atlas, int facetTotal)
 	{
-		_facetType = facetType;
+		_facetKind = kind;
 		_atlas = atlas;
-		_numberOfFacetsNeeded = numberOfFacetsNeeded;
+		_facetTotal = facetTotal;
 		if (_stage != null) _stage.HandleFacetsChanged();
 	}
 
 	// Hands out the facets: a layer sized for this node's facets.
 	protected void UpdateFacets()
 	{
-		if (_facetType == null || _numberOfFacetsNeeded <= 0) { _firstFacetIndex = -1; return; }
-		if (_renderLayer == null || _renderLayer.facetType != _facetType || _renderLayer.facetCount != _numberOfFacetsNeeded)
-			_renderLayer = new FRenderLayer(_facetType, _numberOfFacetsNeeded);
+		if (_facetKind == null || _facetTotal <= 0) { _firstFacetIndex = -1; return; }
+		if (_renderLayer == null || _renderLayer.kind != _facetKind || _renderLayer.capacity != _facetTotal)
+			_renderLayer = new FRenderLayer(_facetKind, _facetTotal);
 		_firstFacetIndex = 0;
 	}
 
 	public virtual void PopulateRenderLayer() { }
 
-	public FShader shader { get { return _shader; } set { _shader = value; } }
+	public FShader shader { get { return _drawShader; } set { _drawShader = value; } }
 }

@@ -8,7 +8,7 @@ public class FMatrix
 	// A point (x, y) maps to (x*a + y*c + tx, x*b + y*d + ty).
 	public float a = 1, b = 0, c = 0, d = 1, tx = 0, ty = 0;
 
-	public void SetScaleRotateTranslate(float scaleX, float scaleY, float rotationDegrees, float x, float y)
+	public void SetFromPlacement(float scaleX, float scaleY, float rotationDegrees, float x, float y)
 	{
 		float r = -rotationDegrees * Mathf.Deg2Rad;
 		float cos = Mathf.Cos(r), sin = Mathf.Sin(r);
@@ -16,7 +16,7 @@ public class FMatrix
 	}
 
 	// this = parent * local (local applied first)
-	public void SetConcat(FMatrix parent, FMatrix local)
+	public void SetProduct(FMatrix parent, FMatrix local)
 	{
 		float na = parent.a * local.a + parent.c * local.b, nb = parent.b * local.a + parent.d * local.b;
 		float nc = parent.a * local.c + parent.c * local.d, nd = parent.b * local.c + parent.d * local.d;
@@ -24,9 +24,9 @@ public class FMatrix
 		a = na; b = nb; c = nc; d = nd; tx = ntx; ty = nty;
 	}
 
-	public void CopyValues(FMatrix m) { a = m.a; b = m.b; c = m.c; d = m.d; tx = m.tx; ty = m.ty; }
+	public void CopyFrom(FMatrix m) { a = m.a; b = m.b; c = m.c; d = m.d; tx = m.tx; ty = m.ty; }
 
-	public void Invert()
+	public void MakeInverse()
 	{
 		float det = a * d - b * c;
 		if (det == 0) det = 1e-12f;
@@ -35,29 +35,29 @@ public class FMatrix
 		a = na; b = nb; c = nc; d = nd; tx = ntx; ty = nty;
 	}
 
-	public Vector2 GetNewTransformedVector(Vector2 v) { return new Vector2(v.x * a + v.y * c + tx, v.x * b + v.y * d + ty); }
+	public Vector2 MapPoint(Vector2 v) { return new Vector2(v.x * a + v.y * c + tx, v.x * b + v.y * d + ty); }
 
-	public void ApplyVector3FromLocalVector2(ref Vector3 outVector, Vector2 localVector, float z)
+	public void ApplyVector3FromLocalVector2(ref Vector3 dest, Vector2 localPoint, float z)
 	{
-		outVector.x = localVector.x * a + localVector.y * c + tx;
-		outVector.y = localVector.x * b + localVector.y * d + ty;
-		outVector.z = z;
+		dest.x = localPoint.x * a + localPoint.y * c + tx;
+		dest.y = localPoint.x * b + localPoint.y * d + ty;
+		dest.z = z;
 	}
 
-	public float GetScaleX() { return Mathf.Sqrt(a * a + b * b); }
-	public float GetScaleY() { return Mathf.Sqrt(c * c + d * d); }
-	public float GetRotation() { return -Mathf.Atan2(b, a) * Mathf.Rad2Deg; }
+	public float XAxisLength() { return Mathf.Sqrt(a * a + b * b); }
+	public float YAxisLength() { return Mathf.Sqrt(c * c + d * d); }
+	public float AngleDegrees() { return -Mathf.Atan2(b, a) * Mathf.Rad2Deg; }
 }
 
 public class FNode
 {
-	protected float _x, _y, _scaleX = 1, _scaleY = 1, _rotation, _alpha = 1;
-	protected bool _isVisible = true;
+	protected float _posX, _posY, _xScale = 1, _yScale = 1, _angle, _ownAlpha = 1;
+	protected bool _shown = true;
 	protected FContainer _container;
 	protected FStage _stage;
 	protected bool _isOnStage;
 
-	protected FMatrix _matrix = new FMatrix();
+	protected FMatrix _localMatrix = new FMatrix();
 	protected FMatrix _concatenatedMatrix = new FMatrix();
 	protected float _concatenatedAlpha = 1;
 	protected bool _isMatrixDirty = true;
@@ -65,51 +65,51 @@ public class FNode
 
 	public object data;
 
-	Action _updateHandler, _preUpdateHandler;
+	Action _onUpdate, _onPreUpdate;
 
 	public FNode() { }
 
 	// --- update signals: a listener only runs while the node is on a stage ---
 
-	public void ListenForUpdate(Action handler) { _updateHandler = handler; if (_isOnStage) Futile.EnableUpdate(this, handler, false); }
-	public void ListenForPreUpdate(Action handler) { _preUpdateHandler = handler; if (_isOnStage) Futile.EnableUpdate(this, handler, true); }
-	public void RemoveListenForUpdate() { _updateHandler = null; Futile.DisableUpdate(this, false); }
+	public void ListenForUpdate(Action handler) { _onUpdate = handler; if (_isOnStage) Futile.RegisterListener(this, handler, false); }
+	public void ListenForPreUpdate(Action handler) { _onPreUpdate = handler; if (_isOnStage) Futile.RegisterListener(this, handler, true); }
+	public void RemoveListenForUpdate() { _onUpdate = null; Futile.UnregisterListener(this, false); }
 
 	public virtual void HandleAddedToStage()
 	{
 		_isOnStage = true;
-		if (_updateHandler != null) Futile.EnableUpdate(this, _updateHandler, false);
-		if (_preUpdateHandler != null) Futile.EnableUpdate(this, _preUpdateHandler, true);
+		if (_onUpdate != null) Futile.RegisterListener(this, _onUpdate, false);
+		if (_onPreUpdate != null) Futile.RegisterListener(this, _onPreUpdate, true);
 		if (_stage != null) _stage.HandleFacetsChanged();
 	}
 
 	public virtual void HandleRemovedFromStage()
 	{
 		_isOnStage = false;
-		Futile.DisableUpdate(this, false);
-		Futile.DisableUpdate(this, true);
+		Futile.UnregisterListener(this, false);
+		Futile.UnregisterListener(this, true);
 		if (_stage != null) _stage.HandleFacetsChanged();
 	}
 
-	public void HandleAddedToContainer(FContainer container)
+	public void SetContainer(FContainer container)
 	{
 		if (_container != container)
 		{
-			if (_container != null) _container.RemoveChild(this);
+			if (_container != null) _container.DetachChild(this);
 			_container = container;
 		}
 		_isMatrixDirty = _isAlphaDirty = true;
 	}
 
-	public void HandleRemovedFromContainer() { _container = null; }
+	public void ClearContainer() { _container = null; }
 
 	// the stage is set before HandleAddedToStage and cleared after HandleRemovedFromStage
 	public FStage stage { get { return _stage; } }
-	internal void SetStage(FStage stage) { _stage = stage; }
+	internal void AssignStage(FStage stage) { _stage = stage; }
 
-	public void RemoveFromContainer() { if (_container != null) _container.RemoveChild(this); }
+	public void RemoveFromContainer() { if (_container != null) _container.DetachChild(this); }
 	public void MoveToFront() { if (_container != null) _container.AddChild(this); }
-	public void MoveToBack() { if (_container != null) _container.AddChildAtIndex(this, 0); }
+	public void MoveToBack() { if (_container != null) _container.InsertChild(this, 0); }
 
 	// --- drawing pass (the renderer draws nothing; matrices and alpha are kept for facet nodes) ---
 
@@ -123,62 +123,62 @@ public class FNode
 		if (_isMatrixDirty || shouldForceDirty)
 		{
 			_isMatrixDirty = false;
-			_matrix.SetScaleRotateTranslate(_scaleX, _scaleY, _rotation, _x, _y);
-			if (_container != null) _concatenatedMatrix.SetConcat(_container._concatenatedMatrix, _matrix);
-			else _concatenatedMatrix.CopyValues(_matrix);
+			_localMatrix.SetFromPlacement(_xScale, _yScale, _angle, _posX, _posY);
+			if (_container != null) _concatenatedMatrix.SetProduct(_container._concatenatedMatrix, _localMatrix);
+			else _concatenatedMatrix.CopyFrom(_localMatrix);
 		}
 		if (_isAlphaDirty || shouldForceDirty)
 		{
 			_isAlphaDirty = false;
-			_concatenatedAlpha = (_container != null ? _container._concatenatedAlpha : 1f) * _alpha;
+			_concatenatedAlpha = (_container != null ? _container._concatenatedAlpha : 1f) * _ownAlpha;
 		}
 	}
 
-	protected virtual void HandleTransformChanged() { _isMatrixDirty = true; }
+	protected virtual void MarkTransformDirty() { _isMatrixDirty = true; }
 
 	// --- coordinate conversions (computed fresh from the current tree, no frame delay) ---
 
 	// This node's space to global (stage-list) space, including the stage's own transform.
-	public FMatrix GetGlobalMatrix()
+	public FMatrix ComputeGlobalMatrix()
 	{
 		FMatrix result = new FMatrix();
 		FMatrix local = new FMatrix();
 		for (FNode n = this; n != null; n = n._container)
 		{
-			local.SetScaleRotateTranslate(n._scaleX, n._scaleY, n._rotation, n._x, n._y);
-			result.SetConcat(local, result);
+			local.SetFromPlacement(n._xScale, n._yScale, n._angle, n._posX, n._posY);
+			result.SetProduct(local, result);
 		}
 		return result;
 	}
 
-	public Vector2 LocalToGlobal(Vector2 localVector) { return GetGlobalMatrix().GetNewTransformedVector(localVector); }
+	public Vector2 LocalToGlobal(Vector2 localPoint) { return ComputeGlobalMatrix().MapPoint(localPoint); }
 
-	public Vector2 GlobalToLocal(Vector2 globalVector)
+	public Vector2 GlobalToLocal(Vector2 globalPoint)
 	{
-		FMatrix m = GetGlobalMatrix();
-		m.Invert();
-		return m.GetNewTransformedVector(globalVector);
+		FMatrix m = ComputeGlobalMatrix();
+		m.MakeInverse();
+		return m.MapPoint(globalPoint);
 	}
 
 	// Stage space is the stage's own local space.
-	public Vector2 StageToLocal(Vector2 stageVector) { return GlobalToLocal(_stage != null ? _stage.LocalToGlobal(stageVector) : stageVector); }
+	public Vector2 StageToLocal(Vector2 stagePoint) { return GlobalToLocal(_stage != null ? _stage.LocalToGlobal(stagePoint) : stagePoint); }
 
-	public Vector2 LocalToOther(Vector2 localVector, FNode otherNode) { return otherNode.GlobalToLocal(LocalToGlobal(localVector)); }
-	public Vector2 OtherToLocal(FNode otherNode, Vector2 otherVector) { return GlobalToLocal(otherNode.LocalToGlobal(otherVector)); }
+	public Vector2 LocalToOther(Vector2 localPoint, FNode other) { return other.GlobalToLocal(LocalToGlobal(localPoint)); }
+	public Vector2 OtherToLocal(FNode other, Vector2 otherPoint) { return GlobalToLocal(other.LocalToGlobal(otherPoint)); }
 
-	public Vector2 GetPosition() { return new Vector2(_x, _y); }
+	public Vector2 GetPosition() { return new Vector2(_posX, _posY); }
 	public void SetPosition(Vector2 p) { x = p.x; y = p.y; }
 
 	// --- properties ---
 
-	public float x { get { return _x; } set { _x = value; HandleTransformChanged(); } }
-	public float y { get { return _y; } set { _y = value; HandleTransformChanged(); } }
-	public float scaleX { get { return _scaleX; } set { _scaleX = value; HandleTransformChanged(); } }
-	public float scaleY { get { return _scaleY; } set { _scaleY = value; HandleTransformChanged(); } }
-	public virtual float scale { get { return _scaleX; } set { _scaleX = _scaleY = value; HandleTransformChanged(); } }
-	public float rotation { get { return _rotation; } set { _rotation = value; HandleTransformChanged(); } }
-	public virtual float alpha { get { return _alpha; } set { float a = Math.Max(0f, Math.Min(1f, value)); if (_alpha != a) { _alpha = a; _isAlphaDirty = true; } } }
-	public bool isVisible { get { return _isVisible; } set { if (_isVisible != value) { _isVisible = value; _isAlphaDirty = true; } } }
+	public float x { get { return _posX; } set { _posX = value; MarkTransformDirty(); } }
+	public float y { get { return _posY; } set { _posY = value; MarkTransformDirty(); } }
+	public float scaleX { get { return _xScale; } set { _xScale = value; MarkTransformDirty(); } }
+	public float scaleY { get { return _yScale; } set { _yScale = value; MarkTransformDirty(); } }
+	public virtual float scale { get { return _xScale; } set { _xScale = _yScale = value; MarkTransformDirty(); } }
+	public float rotation { get { return _angle; } set { _angle = value; MarkTransformDirty(); } }
+	public virtual float alpha { get { return _ownAlpha; } set { float a = Math.Max(0f, Math.Min(1f, value)); if (_ownAlpha != a) { _ownAlpha = a; _isAlphaDirty = true; } } }
+	public bool isVisible { get { return _shown; } set { if (_shown != value) { _shown = value; _isAlphaDirty = true; } } }
 	public FContainer container { get { return _container; } }
 	public bool isOnStage { get { return _isOnStage; } }
 }

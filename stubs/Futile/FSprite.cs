@@ -9,8 +9,8 @@ public class FSprite : FFacetNode
 	protected Color _color = Futile.white;
 	protected Color _alphaColor = Futile.white;
 	protected Vector2[] _localVertices;
-	protected float _anchorX = 0.5f, _anchorY = 0.5f;
-	protected Rect _textureRect, _localRect;
+	protected float _pivotX = 0.5f, _pivotY = 0.5f;
+	protected Rect _fullRect, _trimmedRect;
 	protected bool _isMeshDirty;
 
 	// For subclasses that pick their element themselves (they must create _localVertices first).
@@ -25,25 +25,25 @@ public class FSprite : FFacetNode
 		_isAlphaDirty = true;
 	}
 
-	protected void Init(FFacetType facetType, FAtlasElement element, int numberOfFacetsNeeded)
+	protected void Init(FFacetType kind, FAtlasElement element, int facetTotal)
 	{
 		_element = element;
-		Init(facetType, element.atlas, numberOfFacetsNeeded);
+		Init(kind, element.atlas, facetTotal);
 		UpdateLocalVertices();
 	}
 
 	public virtual void UpdateLocalVertices()
 	{
 		float w = _element.sourceSize.x, h = _element.sourceSize.y;
-		_textureRect = new Rect(-_anchorX * w, -_anchorY * h, w, h);
+		_fullRect = new Rect(-_pivotX * w, -_pivotY * h, w, h);
 		// sourceRect is the packed (trimmed) part of the source, its y measured from the top
-		float left = _textureRect.x + _element.sourceRect.x;
-		float bottom = _textureRect.y + h - _element.sourceRect.y - _element.sourceRect.height;
-		_localRect = new Rect(left, bottom, _element.sourceRect.width, _element.sourceRect.height);
-		SetLocalQuad(_localRect);
+		float left = _fullRect.x + _element.sourceRect.x;
+		float bottom = _fullRect.y + h - _element.sourceRect.y - _element.sourceRect.height;
+		_trimmedRect = new Rect(left, bottom, _element.sourceRect.width, _element.sourceRect.height);
+		PlaceQuad(_trimmedRect);
 	}
 
-	protected void SetLocalQuad(Rect r)
+	protected void PlaceQuad(Rect r)
 	{
 		_localVertices[0].Set(r.xMin, r.yMax);
 		_localVertices[1].Set(r.xMax, r.yMax);
@@ -97,14 +97,14 @@ public class FSprite : FFacetNode
 
 	public virtual Color color { get { return _color; } set { if (_color != value) { _color = value; _isAlphaDirty = true; } } }
 
-	public virtual float width { get { return _scaleX * _textureRect.width; } set { scaleX = value / _textureRect.width; } }
-	public virtual float height { get { return _scaleY * _textureRect.height; } set { scaleY = value / _textureRect.height; } }
+	public virtual float width { get { return _xScale * _fullRect.width; } set { scaleX = value / _fullRect.width; } }
+	public virtual float height { get { return _yScale * _fullRect.height; } set { scaleY = value / _fullRect.height; } }
 
-	public float anchorX { get { return _anchorX; } set { if (_anchorX != value) { _anchorX = value; UpdateLocalVertices(); } } }
-	public float anchorY { get { return _anchorY; } set { if (_anchorY != value) { _anchorY = value; UpdateLocalVertices(); } } }
+	public float anchorX { get { return _pivotX; } set { if (_pivotX != value) { _pivotX = value; UpdateLocalVertices(); } } }
+	public float anchorY { get { return _pivotY; } set { if (_pivotY != value) { _pivotY = value; UpdateLocalVertices(); } } }
 
 	// The element's full size around the anchor, in local space (scale not applied).
-	public Rect textureRect { get { return _textureRect; } }
+	public Rect textureRect { get { return _fullRect; } }
 }
 
 // Stretches to a set size. It fills one quad over the whole area, so the insets (top, right,
@@ -113,10 +113,10 @@ public class FSliceSprite : FSprite
 {
 	protected float _width, _height;
 
-	public FSliceSprite(string elementName, float width, float height, float insetTop, float insetRight, float insetBottom, float insetLeft)
-		: this(Futile.atlasManager.GetElementWithName(elementName), width, height, insetTop, insetRight, insetBottom, insetLeft) { }
+	public FSliceSprite(string elementName, float width, float height, float edgeTop, float edgeRight, float edgeBottom, float edgeLeft)
+		: this(Futile.atlasManager.GetElementWithName(elementName), width, height, edgeTop, edgeRight, edgeBottom, edgeLeft) { }
 
-	public FSliceSprite(FAtlasElement element, float width, float height, float insetTop, float insetRight, float insetBottom, float insetLeft)
+	public FSliceSprite(FAtlasElement element, float width, float height, float edgeTop, float edgeRight, float edgeBottom, float edgeLeft)
 	{
 		_width = width;
 		_height = height;
@@ -127,32 +127,32 @@ public class FSliceSprite : FSprite
 
 	public override void UpdateLocalVertices()
 	{
-		_textureRect = new Rect(-_anchorX * _width, -_anchorY * _height, _width, _height);
-		_localRect = _textureRect;
-		SetLocalQuad(_localRect);
+		_fullRect = new Rect(-_pivotX * _width, -_pivotY * _height, _width, _height);
+		_trimmedRect = _fullRect;
+		PlaceQuad(_trimmedRect);
 	}
 
-	public override float width { get { return _scaleX * _width; } set { _width = value; UpdateLocalVertices(); } }
-	public override float height { get { return _scaleY * _height; } set { _height = value; UpdateLocalVertices(); } }
+	public override float width { get { return _xScale * _width; } set { _width = value; UpdateLocalVertices(); } }
+	public override float height { get { return _yScale * _height; } set { _height = value; UpdateLocalVertices(); } }
 }
 
 // Shows only part of the sprite: wipeTopAmount is the shown fraction measured down from the top
 // edge, wipeLeftAmount the shown fraction measured from the left edge (1 = all shown).
 public class FWipeSprite : FSprite
 {
-	float _wipeTopAmount = 1f, _wipeLeftAmount = 1f;
+	float _shownFromTop = 1f, _shownFromLeft = 1f;
 
 	public FWipeSprite(string elementName) : base(elementName) { }
 
 	public override void UpdateLocalVertices()
 	{
 		base.UpdateLocalVertices();
-		Rect r = _localRect;
-		r.xMax = r.xMin + r.width * _wipeLeftAmount;
-		r.yMin = r.yMax - r.height * _wipeTopAmount;
-		SetLocalQuad(r);
+		Rect r = _trimmedRect;
+		r.xMax = r.xMin + r.width * _shownFromLeft;
+		r.yMin = r.yMax - r.height * _shownFromTop;
+		PlaceQuad(r);
 	}
 
-	public float wipeTopAmount { get { return _wipeTopAmount; } set { _wipeTopAmount = Mathf.Clamp01(value); UpdateLocalVertices(); } }
-	public float wipeLeftAmount { get { return _wipeLeftAmount; } set { _wipeLeftAmount = Mathf.Clamp01(value); UpdateLocalVertices(); } }
+	public float wipeTopAmount { get { return _shownFromTop; } set { _shownFromTop = Mathf.Clamp01(value); UpdateLocalVertices(); } }
+	public float wipeLeftAmount { get { return _shownFromLeft; } set { _shownFromLeft = Mathf.Clamp01(value); UpdateLocalVertices(); } }
 }

@@ -29,43 +29,43 @@ public interface FCapturedTouchableInterface : FSingleTouchableInterface { }
 
 public class FTouchManager
 {
-	List<FSingleTouchableInterface> _singleTouchTargets = new List<FSingleTouchableInterface>();
-	List<FTouch> _queuedTouches = new List<FTouch>();
-	FSingleTouchableInterface _capturedTarget;
+	List<FSingleTouchableInterface> _targets = new List<FSingleTouchableInterface>();
+	List<FTouch> _waitingTouches = new List<FTouch>();
+	FSingleTouchableInterface _touchOwner;
 
-	public void AddSingleTouchTarget(FSingleTouchableInterface target) { if (!_singleTouchTargets.Contains(target)) _singleTouchTargets.Add(target); }
+	public void AddSingleTouchTarget(FSingleTouchableInterface target) { if (!_targets.Contains(target)) _targets.Add(target); }
 
 	public void RemoveSingleTouchTarget(FSingleTouchableInterface target)
 	{
-		_singleTouchTargets.Remove(target);
-		if (_capturedTarget == target) _capturedTarget = null;
+		_targets.Remove(target);
+		if (_touchOwner == target) _touchOwner = null;
 	}
 
-	public void QueueTouch(FTouchPhase phase, Vector2 position) { _queuedTouches.Add(new FTouch { phase = phase, position = position }); }
+	public void QueueTouch(FTouchPhase phase, Vector2 position) { _waitingTouches.Add(new FTouch { phase = phase, position = position }); }
 
 	public void Update()
 	{
-		FTouch[] touches = _queuedTouches.ToArray();
-		_queuedTouches.Clear();
-		foreach (FTouch touch in touches) Dispatch(touch);
+		FTouch[] touches = _waitingTouches.ToArray();
+		_waitingTouches.Clear();
+		foreach (FTouch touch in touches) Deliver(touch);
 	}
 
-	void Dispatch(FTouch touch)
+	void Deliver(FTouch touch)
 	{
-		FSingleTouchableInterface target = _capturedTarget;
+		FSingleTouchableInterface target = _touchOwner;
 		if (touch.phase == FTouchPhase.Began)
 		{
-			_capturedTarget = null;
+			_touchOwner = null;
 			if (target != null) target.HandleSingleTouchCanceled(touch);
 			foreach (FSingleTouchableInterface candidate in GetTargetsFrontFirst())
 			{
-				if (candidate.HandleSingleTouchBegan(touch)) { _capturedTarget = candidate; break; }
+				if (candidate.HandleSingleTouchBegan(touch)) { _touchOwner = candidate; break; }
 			}
 		}
 		else if (target != null)
 		{
 			if (touch.phase == FTouchPhase.Moved) { target.HandleSingleTouchMoved(touch); return; }
-			_capturedTarget = null;
+			_touchOwner = null;
 			target.HandleSingleTouchEnded(touch);
 		}
 	}
@@ -74,7 +74,7 @@ public class FTouchManager
 	{
 		Dictionary<FNode, int> drawOrder = new Dictionary<FNode, int>();
 		foreach (FStage stage in Futile.stages) NumberVisibleNodes(stage, drawOrder);
-		return _singleTouchTargets
+		return _targets
 			.Where(t => !(t is FNode) || drawOrder.ContainsKey((FNode)t))
 			.OrderByDescending(t => t is FNode ? drawOrder[(FNode)t] : -1)
 			.ToList();

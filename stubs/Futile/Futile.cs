@@ -19,7 +19,7 @@ public class FutileException : Exception
 // stay 1); the orientations have no meaning without a device.
 public class FutileParams
 {
-	public FutileParams(bool supportsLandscapeLeft, bool supportsLandscapeRight, bool supportsPortrait, bool supportsPortraitUpsideDown) { }
+	public FutileParams(bool landscapeLeft, bool landscapeRight, bool portrait, bool portraitUpsideDown) { }
 }
 
 // Screen size in points (from UnityEngine.Screen). Stage coordinates have (0,0) at the screen
@@ -47,15 +47,15 @@ public class Futile : MonoBehaviour
 	public static float displayScale = 1f, resourceScale = 1f, resourceScaleInverse = 1f;
 	public static Color white = Color.white;
 
-	static List<FStage> _stages = new List<FStage>();
-	static List<FNode>[] _listenerOrder = { new List<FNode>(), new List<FNode>() };
-	static Dictionary<FNode, Action>[] _listeners = { new Dictionary<FNode, Action>(), new Dictionary<FNode, Action>() };
+	static List<FStage> _stageList = new List<FStage>();
+	static List<FNode>[] _listenerNodes = { new List<FNode>(), new List<FNode>() };
+	static Dictionary<FNode, Action>[] _listenerActions = { new Dictionary<FNode, Action>(), new Dictionary<FNode, Action>() };
 
-	class DelayedCallback { public Action func; public float timeRemaining; }
-	List<DelayedCallback> _delayedCallbacks = new List<DelayedCallback>();
+	class PendingCall { public Action action; public float timeRemaining; }
+	List<PendingCall> _pendingCalls = new List<PendingCall>();
 
 	// Stages in draw order: later ones are in front.
-	public static List<FStage> stages { get { return _stages; } }
+	public static List<FStage> stages { get { return _stageList; } }
 
 	public void Init(FutileParams fparams)
 	{
@@ -64,37 +64,37 @@ public class Futile : MonoBehaviour
 		screen = new FScreen();
 		atlasManager = new FAtlasManager();
 		touchManager = new FTouchManager();
-		_stages.Clear();
-		for (int i = 0; i < 2; i++) { _listenerOrder[i].Clear(); _listeners[i].Clear(); }
-		_delayedCallbacks.Clear();
+		_stageList.Clear();
+		for (int i = 0; i < 2; i++) { _listenerNodes[i].Clear(); _listenerActions[i].Clear(); }
+		_pendingCalls.Clear();
 		stage = new FStage("Futile.stage");
 		AddStage(stage);
 	}
 
 	// Adds the stage in front of the others (an already added stage moves to the front).
-	public static void AddStage(FStage stageToAdd)
+	public static void AddStage(FStage newStage)
 	{
-		if (_stages.Remove(stageToAdd)) { _stages.Add(stageToAdd); return; }
-		_stages.Add(stageToAdd);
-		stageToAdd.HandleAddedToStage();
+		if (_stageList.Remove(newStage)) { _stageList.Add(newStage); return; }
+		_stageList.Add(newStage);
+		newStage.HandleAddedToStage();
 	}
 
-	public void StartDelayedCallback(Action func, float delayTime)
+	public void StartDelayedCallback(Action action, float delaySeconds)
 	{
-		_delayedCallbacks.Add(new DelayedCallback { func = func, timeRemaining = delayTime });
+		_pendingCalls.Add(new PendingCall { action = action, timeRemaining = delaySeconds });
 	}
 
-	internal static void EnableUpdate(FNode node, Action handler, bool isPreUpdate)
+	internal static void RegisterListener(FNode node, Action handler, bool isPreUpdate)
 	{
 		int i = isPreUpdate ? 0 : 1;
-		if (!_listeners[i].ContainsKey(node)) _listenerOrder[i].Add(node);
-		_listeners[i][node] = handler;
+		if (!_listenerActions[i].ContainsKey(node)) _listenerNodes[i].Add(node);
+		_listenerActions[i][node] = handler;
 	}
 
-	internal static void DisableUpdate(FNode node, bool isPreUpdate)
+	internal static void UnregisterListener(FNode node, bool isPreUpdate)
 	{
 		int i = isPreUpdate ? 0 : 1;
-		if (_listeners[i].Remove(node)) _listenerOrder[i].Remove(node);
+		if (_listenerActions[i].Remove(node)) _listenerNodes[i].Remove(node);
 	}
 
 	public void Update()
@@ -103,21 +103,21 @@ public class Futile : MonoBehaviour
 		touchManager.Update();
 		for (int i = 0; i < 2; i++)
 		{
-			FNode[] nodes = _listenerOrder[i].ToArray();
+			FNode[] nodes = _listenerNodes[i].ToArray();
 			foreach (FNode node in nodes)
 			{
 				Action handler;
-				if (_listeners[i].TryGetValue(node, out handler)) handler();
+				if (_listenerActions[i].TryGetValue(node, out handler)) handler();
 			}
 		}
 		float dt = Time.deltaTime;
-		foreach (DelayedCallback callback in _delayedCallbacks.ToArray())
+		foreach (PendingCall callback in _pendingCalls.ToArray())
 		{
 			callback.timeRemaining -= dt;
 			if (callback.timeRemaining > 0) continue;
-			_delayedCallbacks.Remove(callback);
-			callback.func();
+			_pendingCalls.Remove(callback);
+			callback.action();
 		}
-		foreach (FStage s in _stages.ToArray()) s.Redraw();
+		foreach (FStage s in _stageList.ToArray()) s.Redraw();
 	}
 }

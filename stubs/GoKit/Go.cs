@@ -19,15 +19,15 @@ public enum EaseType
 
 public class TweenConfig
 {
-	internal List<TweenProperty> properties = new List<TweenProperty>();
+	internal List<TweenedMember> tweened = new List<TweenedMember>();
 	internal float delay = 0;
-	internal EaseType easeType = EaseType.Linear;
+	internal EaseType ease = EaseType.Linear;
 	internal bool removeWhenDone = false;
 
-	/// <summary>Tweens the named float to value, or by value when isRelative.</summary>
-	public TweenConfig floatProp(string propertyName, float value, bool isRelative = false)
+	/// <summary>Tweens the named float to value, or by value when byAmount.</summary>
+	public TweenConfig floatProp(string memberName, float value, bool byAmount = false)
 	{
-		properties.Add(new TweenProperty { name = propertyName, value = value, isRelative = isRelative });
+		tweened.Add(new TweenedMember { name = memberName, value = value, byAmount = byAmount });
 		return this;
 	}
 
@@ -39,7 +39,7 @@ public class TweenConfig
 
 	public TweenConfig setEaseType(EaseType type)
 	{
-		easeType = type;
+		ease = type;
 		return this;
 	}
 
@@ -51,11 +51,11 @@ public class TweenConfig
 	}
 }
 
-internal class TweenProperty
+internal class TweenedMember
 {
 	public string name;
 	public float value;
-	public bool isRelative;
+	public bool byAmount;
 	public float start;
 	public float end;
 	public PropertyInfo property;
@@ -88,7 +88,7 @@ internal class TweenProperty
 	}
 }
 
-public class GoTween
+public class RunningTween
 {
 	private object _target;
 	private float _duration;
@@ -96,12 +96,12 @@ public class GoTween
 	private float _elapsed = 0;
 	private bool _started = false;
 
-	internal GoTween(object target, float duration, TweenConfig config)
+	internal RunningTween(object target, float duration, TweenConfig config)
 	{
 		_target = target;
 		_duration = duration;
 		_config = config;
-		foreach (TweenProperty p in config.properties)
+		foreach (TweenedMember p in config.tweened)
 		{
 			p.Bind(target.GetType());
 		}
@@ -119,15 +119,15 @@ public class GoTween
 		{
 			// Start values are read when the delay is over.
 			_started = true;
-			foreach (TweenProperty p in _config.properties)
+			foreach (TweenedMember p in _config.tweened)
 			{
 				p.start = p.Get(_target);
-				p.end = p.isRelative ? p.start + p.value : p.value;
+				p.end = p.byAmount ? p.start + p.value : p.value;
 			}
 		}
 		float t = _duration > 0 ? Math.Min(1f, (_elapsed - _config.delay) / _duration) : 1f;
-		float eased = Ease(_config.easeType, t);
-		foreach (TweenProperty p in _config.properties)
+		float eased = Ease(_config.ease, t);
+		foreach (TweenedMember p in _config.tweened)
 		{
 			p.Set(_target, p.start + (p.end - p.start) * eased);
 		}
@@ -161,17 +161,17 @@ public class GoTween
 
 public static class Go
 {
-	private static List<GoTween> _tweens = new List<GoTween>();
+	private static List<RunningTween> _tweens = new List<RunningTween>();
 	private static GameObject _runner;
 
-	public static GoTween to(object target, float duration, TweenConfig config)
+	public static RunningTween to(object target, float duration, TweenConfig config)
 	{
 		if (_runner == null)
 		{
 			_runner = new GameObject("GoKitRunner");
 			_runner.AddComponent<GoKitRunner>();
 		}
-		GoTween tween = new GoTween(target, duration, config);
+		RunningTween tween = new RunningTween(target, duration, config);
 		_tweens.Add(tween);
 		return tween;
 	}
@@ -179,7 +179,7 @@ public static class Go
 	internal static void Update(float deltaTime)
 	{
 		// A copy, since a finishing tween's removal may start new tweens.
-		foreach (GoTween tween in _tweens.ToArray())
+		foreach (RunningTween tween in _tweens.ToArray())
 		{
 			if (tween.Step(deltaTime))
 			{

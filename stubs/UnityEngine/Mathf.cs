@@ -35,20 +35,20 @@ namespace UnityEngine
 			return p <= length ? p : cycle - p;
 		}
 
-		// A critically damped spring (its rate set by smoothTime) moves current toward target over
-		// deltaTime; the spring pulls over at most maxSpeed * smoothTime, and it stops at the target
+		// A critically damped spring (its rate set by settleTime) moves current toward target over
+		// deltaTime; the spring pulls over at most speedLimit * settleTime, and it stops at the target
 		// rather than pass it.
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		public static float SmoothDamp(float current, float target, ref float velocity, float settleTime, float speedLimit, float deltaTime)
 		{
-			smoothTime = Max(0.0001f, smoothTime);
-			float rate = 2f / smoothTime, reach = maxSpeed * smoothTime;
-			float offset = Clamp(current - target, -reach, reach), push = (currentVelocity + rate * offset) * deltaTime;
+			settleTime = Max(0.0001f, settleTime);
+			float rate = 2f / settleTime, reach = speedLimit * settleTime;
+			float offset = Clamp(current - target, -reach, reach), push = (velocity + rate * offset) * deltaTime;
 			float fade = (float)Math.Exp(-rate * deltaTime);
 			float next = current - offset + (offset + push) * fade;
-			currentVelocity = (currentVelocity - rate * push) * fade;
+			velocity = (velocity - rate * push) * fade;
 			if (target > current ? next >= target : next <= target)
 			{
-				currentVelocity = 0f;
+				velocity = 0f;
 				return target;
 			}
 			return next;

@@ -7,9 +7,9 @@ namespace UnityEngine
 {
 	public static class RemoteSettings
 	{
-		public delegate void UpdatedEventHandler();
+		public delegate void UpdatedHandler();
 
-		public static event UpdatedEventHandler Updated;
+		public static event UpdatedHandler Updated;
 
 		static bool _raised;
 

@@ -16,9 +16,9 @@ namespace UnityEngine
 		static readonly string[] Extensions = { ".json", ".txt", ".bytes", "" };
 
 		// path is relative to Resources/ and has no extension; null when there is no such file
-		public static Object Load(string path, Type systemTypeInstance)
+		public static Object Load(string path, Type type)
 		{
-			if (systemTypeInstance != typeof(TextAsset)) return null;
+			if (type != typeof(TextAsset)) return null;
 			foreach (string ext in Extensions)
 			{
 				string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
@@ -27,6 +27,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static void UnloadAsset(Object assetToUnload) { }
+		public static void UnloadAsset(Object asset) { }
 	}
 }

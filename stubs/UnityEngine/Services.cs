@@ -8,9 +8,9 @@ namespace UnityEngine.Analytics
 {
 	public static class Analytics
 	{
-		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		public static void CustomEvent(string eventName, IDictionary<string, object> eventData)
 		{
-			Console.Out.WriteLine("Analytics: " + customEventName + " {" + string.Join(",", eventData.Select(kv => kv.Key + "=" + kv.Value)) + "}");
+			Console.Out.WriteLine("Analytics: " + eventName + " {" + string.Join(",", eventData.Select(kv => kv.Key + "=" + kv.Value)) + "}");
 		}
 	}
 }
