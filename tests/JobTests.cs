@@ -133,6 +133,10 @@ public class JobTests
 
 		s.Do("tap 0 0\nwait 1");
 		Assert.Equal("Playing", s.Status().state);
+		// A second pause shows its texts again.
+		s.TapButton("[Button_Pause]");
+		s.Do("wait 1");
+		Assert.True(s.Shows("Paused"));
 	}
 
 	[Fact]
@@ -239,6 +243,7 @@ public class JobTests
 		Item buy = s.Button("\"50\"");
 		s.Tap(buy);
 		Assert.Equal(70, s.Status().coins);
+		Assert.True(s.Shows("2/4"));
 		s.Do("wait 1");
 		s.Tap(s.Button("\"100\"")); // the price doubled; 70 coins are too few
 		Assert.Equal(70, s.Status().coins);

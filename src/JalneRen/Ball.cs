@@ -15,6 +15,7 @@ namespace JalneRen
 		public BallStates ballState;
 
 		protected FSprite _ball;
+		private FSprite _spikes;
 		protected FSprite _highlight;
 		protected FLabel _labelShadow;
 		protected FLabel _label;
@@ -40,6 +41,10 @@ namespace JalneRen
 
 		public Ball()
 		{
+			// The tester panel's spikes show behind the balls built while they are switched on.
+			_spikes = new FSprite("Themes/Spikes");
+			_spikes.isVisible = Core.spikesEnabled;
+			AddChild(_spikes);
 			_ball = new FSprite("Blank");
 			AddChild(_ball);
 			_highlight = new FSprite("Blank");
@@ -66,6 +71,7 @@ namespace JalneRen
 			_ball.scale = 1;
 			_ball.scale = Core.cellWidth * (0.5f + size * 0.35f) / _ball.width;
 			_ball.rotation = 0;
+			_spikes.scale = _ball.scale * 1.1f;
 			_highlight.SetElementByName(themeInfo.ballHighlightElement);
 			_highlight.scale = _ball.scale;
 			_highlight.isVisible = true;
@@ -178,6 +184,7 @@ namespace JalneRen
 			_labelsAreDirty = false;
 			_ball.color = CalcBallColor(_value);
 			_highlight.color = Color.white;
+			_spikes.color = Color.Lerp(_ball.color, Color.black, 0.5f);
 			_label.color = ThemeManager.instance.ballTextColor;
 			_labelShadow.color = Color.Lerp(_ball.color, Color.black, 0.3f);
 			_label.text = _value.ToSimpleK();
@@ -256,6 +263,7 @@ namespace JalneRen
 		{
 			_ballRotation += _rotationSpeed * Core.time;
 			_ball.rotation = _highlight.isVisible ? 0 : _ballRotation;
+			_spikes.rotation = _ballRotation;
 		}
 
 		/// <summary>

@@ -940,6 +940,7 @@ namespace JalneRen
 			_labelTapToContinue.color = ThemeManager.instance.textColor;
 			_pauseSpacer.UpdatePositions();
 			BallBlastMain.stageGui.AddChild(_pauseSpacer);
+			_pauseSpacer.alpha = 1;
 			
 			_labelPaused.alpha = 0;
 			Go.to(_labelPaused, 0.3f, new TweenConfig().setDelay(0.25f).floatProp("alpha", 1, false) );
@@ -1837,7 +1838,7 @@ namespace JalneRen
 				for( int j = 0; j < _bosses.Count; j++ )
 				{
 					Boss boss = _bosses[j];
-					if (!bullet.obsolete && boss.CollidesWith(bullet)) //Bullet hit ball
+					if (!bullet.obsolete && boss.ballState != BallStates.Obsolete && boss.CollidesWith(bullet)) //Bullet hit ball
 					{
 						bullet.obsolete = true;
 						SoundPlayer.instance.PlaySound("Ball_Hit");

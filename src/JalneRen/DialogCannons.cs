@@ -42,8 +42,7 @@ namespace JalneRen {
 			_unlockedBadge.color = ThemeManager.instance.dialogTextColor;
 			unlockCounterSpacer.AddChild(_unlockedBadge);
 
-			// Counter reads "unlocked/total". It is built once here and is not refreshed after a
-			// purchase inside this dialog.
+			// Counter reads "unlocked/total".
 			string unlockedCounterStr = string.Format("{0}/{1}", CannonData.instance.CountUnlockedCannons(), CannonData.instance.GetCannonCount());
 			_labelUnlocked = new NMLabel(Assets.font, unlockedCounterStr, Defines.textFontSize, -1, -1);
 			_labelUnlocked.color = ThemeManager.instance.dialogTextColor;
@@ -148,6 +147,7 @@ namespace JalneRen {
 							
 							info.unlocked = true;
 							CannonData.instance.Save();
+							_labelUnlocked.text = string.Format("{0}/{1}", CannonData.instance.CountUnlockedCannons(), CannonData.instance.GetCannonCount());
 							
 							_buttonUnlock.UpdateLabels();
 							
