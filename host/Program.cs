@@ -47,6 +47,8 @@ static class Program
 				case "hold": Touch(FTouchPhase.Began, a); Frames(Seconds(a[3])); Touch(FTouchPhase.Ended, a); break;
 				case "gui": GUILayout.QueueClick(Rest(line, 1)); Frames(1); break;
 				case "field": GUILayout.QueueEdit(int.Parse(a[1]), Rest(line, 2)); Frames(1); break;
+				case "away": PlayerLoop.ApplicationPause(true); break;
+				case "back": PlayerLoop.ApplicationPause(false); Frames(1); break;
 				case "screen": PrintScreen(); break;
 				case "status":
 					Console.WriteLine("state " + (GameStates)BallBlastGame.instance.state + ", score " + Stats.instance.scoreGame

@@ -137,6 +137,11 @@ public class JobTests
 		s.TapButton("[Button_Pause]");
 		s.Do("wait 1");
 		Assert.True(s.Shows("Paused"));
+
+		// The app sent to the background and back pauses the round.
+		s.Do("tap 0 0\nwait 1\naway\nback\nwait 1");
+		Assert.Equal("Paused", s.Status().state);
+		Assert.True(s.Shows("Paused"));
 	}
 
 	[Fact]

@@ -77,5 +77,15 @@ namespace JalneRen
 			Core.time = Time.deltaTime * Core.slowmo;
 			MessageBar.instance.Update(Time.deltaTime);
 		}
+
+		// The engine calls this when the app goes to the background (true) and when it comes back:
+		// a round in play pauses, and the time away is paid as at a start.
+		void OnApplicationPause(bool pauseStatus)
+		{
+			if (pauseStatus)
+				BallBlastGame.instance.pauseRequested = true;
+			else
+				OfflineManager.instance.Load();
+		}
 	}
 }

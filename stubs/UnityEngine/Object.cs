@@ -96,27 +96,29 @@ namespace UnityEngine
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 	}
 
-	// Awake, Start, Update, OnGUI and OnDestroy are found by name, private or public, as the engine does
+	// Awake, Start, Update, OnGUI, OnDestroy and OnApplicationPause are found by name, private or public, as the engine does
 	public class MonoBehaviour : Component
 	{
 		internal bool _started;
 		internal Action _awake, _start, _update, _onGUI, _onDestroy;
+		internal Action<bool> _onApplicationPause;
 
 		internal void Bind()
 		{
-			_awake = Find("Awake");
-			_start = Find("Start");
-			_update = Find("Update");
-			_onGUI = Find("OnGUI");
-			_onDestroy = Find("OnDestroy");
+			_awake = Find<Action>("Awake");
+			_start = Find<Action>("Start");
+			_update = Find<Action>("Update");
+			_onGUI = Find<Action>("OnGUI");
+			_onDestroy = Find<Action>("OnDestroy");
+			_onApplicationPause = Find<Action<bool>>("OnApplicationPause", typeof(bool));
 		}
 
-		Action Find(string methodName)
+		T Find<T>(string methodName, params Type[] parameters) where T : Delegate
 		{
 			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (m != null) return (Action)Delegate.CreateDelegate(typeof(Action), this, m);
+				MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
+				if (m != null) return (T)Delegate.CreateDelegate(typeof(T), this, m);
 			}
 			return null;
 		}
@@ -175,6 +177,16 @@ namespace UnityEngine
 				foreach (Object o in list) DestroyNow(o);
 			}
 			Time.Advance();
+		}
+
+		// Host-facing: the app goes to the background (true) or comes back (false).
+		public static void ApplicationPause(bool pauseStatus)
+		{
+			foreach (MonoBehaviour b in _behaviours.ToArray())
+			{
+				if (Live(b) && b._started && b._onApplicationPause != null)
+					Call(b, () => b._onApplicationPause(pauseStatus));
+			}
 		}
 
 		static void DestroyNow(Object o)
