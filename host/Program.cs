@@ -50,6 +50,7 @@ static class Program
 				case "away": PlayerLoop.ApplicationPause(true); break;
 				case "back": PlayerLoop.ApplicationPause(false); Frames(1); break;
 				case "screen": PrintScreen(); break;
+				case "sprites": foreach (FStage stage in Futile.stages) PrintSprites(stage, a[1], 1); break;
 				case "status":
 					Console.WriteLine("state " + (GameStates)BallBlastGame.instance.state + ", score " + Stats.instance.scoreGame
 						+ ", coins " + Stats.instance.coinsBalance + ", level " + Stats.instance.currentLevel);
@@ -115,6 +116,21 @@ static class Program
 		if (container != null)
 			for (int i = 0; i < container.GetChildCount(); i++)
 				PrintNode(container.GetChildAt(i), alpha);
+	}
+
+	// Every visible sprite of the art element, with its position and own scale.
+	static void PrintSprites(FNode node, string element, float alpha)
+	{
+		alpha *= node.alpha;
+		if (!node.isVisible || alpha <= 0)
+			return;
+		FSprite sprite = node as FSprite;
+		if (sprite != null && sprite.element.name == element)
+			Console.WriteLine("sprite " + element + Position(node) + string.Format(CultureInfo.InvariantCulture, " scale {0:0.###}", sprite.scale));
+		FContainer container = node as FContainer;
+		if (container != null)
+			for (int i = 0; i < container.GetChildCount(); i++)
+				PrintSprites(container.GetChildAt(i), element, alpha);
 	}
 
 	static void Collect(FContainer container, FSprite own, float alpha, List<string> parts)
