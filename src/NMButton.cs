@@ -226,11 +226,11 @@ public class NMButton : FButton
             downTime += Time.deltaTime;
             if (_sliceSprite != null)
             {
-                _sliceSprite.scale = NMMath.Merge(scale, 0.9f, 5f * Time.fixedDeltaTime);
+                _sliceSprite.scale = NMMath.Merge(_sliceSprite.scale, 0.9f, 5f * Time.fixedDeltaTime);
             }
             else
             {
-                _sprite.scale = NMMath.Merge(scale, 0.9f, 5f * Time.fixedDeltaTime);
+                _sprite.scale = NMMath.Merge(_sprite.scale, 0.9f, 5f * Time.fixedDeltaTime);
             }
 
             if (label != null)
@@ -253,11 +253,11 @@ public class NMButton : FButton
             downTime = 0;
             if (_sliceSprite != null)
             {
-                _sliceSprite.scale = NMMath.Merge(scale, 1f, 5f * Time.fixedDeltaTime);
+                _sliceSprite.scale = NMMath.Merge(_sliceSprite.scale, 1f, 5f * Time.fixedDeltaTime);
             }
             else
             {
-                _sprite.scale = NMMath.Merge(scale, 1f, 5f * Time.fixedDeltaTime);
+                _sprite.scale = NMMath.Merge(_sprite.scale, 1f, 5f * Time.fixedDeltaTime);
             }
 
             if (label != null) label.scale = _sliceSprite != null ? _sliceSprite.scale : _sprite.scale;

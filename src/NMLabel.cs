@@ -158,7 +158,7 @@ public class NMLabel : FGameObjectNode
         foreach (string line in lines)
         {
             if (eol) textMesh.text += "\n";
-            textMesh.text += wrapLine(line, wantedWidth, maxLines == -1 ? -1 : maxLines - currentLine);
+            textMesh.text += wrapLine(line, wantedWidth, maxLines == -1 ? -1 : maxLines - currentLine - 1);
             currentLine++;
             // Stops after maxLines source lines; later lines are dropped.
             if (maxLines != -1 && currentLine >= maxLines) return;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -62,7 +64,8 @@ public class JobTests
 	[Fact]
 	public void Job02_PlayARound()
 	{
-		using Session s = new Session();
+		// Past two games with a coin and no fire-rate upgrade: the menu shows the upgrade hint.
+		using Session s = new Session(SaveDir(new { gamesPlayed = 3, coinsBalance = 1 }));
 		Assert.Equal("Idle", s.Status().state);
 		s.Do("tap 0 300\nwait 1");
 		Assert.Equal("Idle", s.Status().state); // the upper half does not start play
@@ -86,11 +89,13 @@ public class JobTests
 			Assert.True(s.Shows(record.ToString("#,##0")), "the menu shows no record");
 
 			var stats = Session.Saved(s.dir, "Stats");
-			Assert.Equal(round, (int)stats["gamesPlayed"]);
+			Assert.Equal(round + 3, (int)stats["gamesPlayed"]);
 			Assert.Equal(record, (long)stats["scoreRecord"]);
 			Assert.Equal(status.coins, (long)stats["coinsBalance"]);
 			Assert.True((long)stats["ballsBlastedTotal"] > 0);
-			if (status.coins > 0)
+			// The menu opened again shows the hint once, not once more.
+			Assert.Single(Regex.Matches(s.Do("sprites Tutorial_Finger"), "sprite "));
+			if (status.coins > 1)
 				return;
 		}
 		Assert.Fail("no coin reached the coin bar in five rounds");
@@ -323,7 +328,10 @@ public class JobTests
 		using Session s = new Session();
 		s.Do("wait 2");
 		Item settings = s.Button("[Button_Settings]");
-		s.Do($"hold {settings.x} {settings.y} 5");
+		// A held button eases down to 0.9 of its size.
+		string held = s.Do($"down {settings.x} {settings.y}\nwait 1\nsprites Button_Round_Small");
+		Assert.Matches(new Regex($@"^sprite Button_Round_Small at \({settings.x}, {settings.y}\) scale 0\.9$", RegexOptions.Multiline), held);
+		s.Do("wait 4\nup");
 		Assert.DoesNotContain("gui: Reset", s.Do("screen"));
 		s.Do($"hold {settings.x} {settings.y} 10.5\nwait 0.5");
 		Assert.Contains("gui: Reset", s.Do("screen"));
@@ -357,9 +365,17 @@ public class JobTests
 			s.TapButton("Button_Close");
 			s.Do("wait 1");
 		}
+		// Closed while a second-chance video showed: the next start spares the session record once.
+		JsonObject saved = Session.Saved(dir, "Stats").AsObject();
+		saved["skipNextSessionReset"] = true;
+		saved["scoreSessionRecord"] = 300;
+		Session.Save(dir, "Stats", saved.ToJsonString());
 		using (Session s = new Session(dir))
 		{
 			s.Do("wait 2");
+			JsonNode stats = Session.Saved(dir, "Stats");
+			Assert.Equal(300, (long)stats["scoreSessionRecord"]);
+			Assert.False((bool)stats["skipNextSessionReset"]);
 			Assert.Equal(50, s.Status().coins);
 			s.Button("[Button_Vibration_Off]");
 			Assert.True(s.Shows("Eldhastighet"), "the language was not kept");

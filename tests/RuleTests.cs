@@ -89,6 +89,13 @@ public class RuleTests
 			g.Do("down 0 -400");
 			bool shown = g.WaitUntil(() => g.Shows("BOSS FIGHT!"), 5, 0.25f);
 			Assert.True(shown == bosses, bosses ? "no boss on level 5" : "a boss though bosses are off");
+			// The boss spits mini bosses, each with its cross and spikes.
+			if (bosses)
+			{
+				string shows = "";
+				Assert.True(g.WaitUntil(() => (shows = g.Do("sprites Cross\nsprites Themes/Spikes")).Contains("sprite Cross"), 10, 0.25f), "no mini boss");
+				Assert.Contains("sprite Themes/Spikes", shows);
+			}
 		}
 	}
 

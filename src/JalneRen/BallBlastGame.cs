@@ -1871,7 +1871,7 @@ namespace JalneRen
 							{
 								if (!Core.disableCoins)
 									SpawnPowerUpCoins(boss.x, boss.y, false);
-								if (Core.gameMode == GameModes.Levels && Stats.instance.bossPowerHitsInCurrentLevel >= Stats.instance.bossPowerHitsInCurrentLevel)
+								if (Core.gameMode == GameModes.Levels && Stats.instance.bossPowerHitsInCurrentLevel >= Stats.instance.bossPowerInCurrentLevel)
 								{
 									_levelResult = LevelResult.Won;
 									Stats.instance.currentLevelAttempts = 0;

@@ -16,6 +16,9 @@ namespace JalneRen
 		public BossMini() {
 			_cross = new FSprite("Cross");
 			_spikes = new FSprite("Themes/Spikes");
+			AddChild(_spikes);
+			_spikes.MoveToBack();
+			AddChild(_cross);
 
 			isMainBoss = false;
 

@@ -126,6 +126,10 @@ public class Cannon : FContainer {
 		_cannon.color = Color.white;
 		_wheelLeft.color = Color.white;
 		_wheelRight.color = Color.white;
+		// A darkened preview keeps its silhouette, in the new theme's colour.
+		if (_cannon.shader == FShader.SolidColored) {
+			SetToPreviewMode(true);
+		}
 	}
 
 	public void Reset (CannonInfo cannonInfo) {

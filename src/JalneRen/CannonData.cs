@@ -110,11 +110,11 @@ public class CannonData {
 			string cannonElement = (string)cannonInfoDict["cannonElement"];
 			string wheelElement = (string)cannonInfoDict["wheelElement"];
 			string rotateWheels = (string)cannonInfoDict["rotateWheels"];
-			float shadowWidth = float.Parse((string)cannonInfoDict["shadowWidth"]);
-			float cannonY = float.Parse((string)cannonInfoDict["cannonY"]);
-			float wheelLeftX = float.Parse((string)cannonInfoDict["wheelLeftX"]);
-			float wheelRightX = float.Parse((string)cannonInfoDict["wheelRightX"]);
-			float wheelsY = float.Parse((string)cannonInfoDict["wheelsY"]);
+			float shadowWidth = float.Parse((string)cannonInfoDict["shadowWidth"], System.Globalization.CultureInfo.InvariantCulture);
+			float cannonY = float.Parse((string)cannonInfoDict["cannonY"], System.Globalization.CultureInfo.InvariantCulture);
+			float wheelLeftX = float.Parse((string)cannonInfoDict["wheelLeftX"], System.Globalization.CultureInfo.InvariantCulture);
+			float wheelRightX = float.Parse((string)cannonInfoDict["wheelRightX"], System.Globalization.CultureInfo.InvariantCulture);
+			float wheelsY = float.Parse((string)cannonInfoDict["wheelsY"], System.Globalization.CultureInfo.InvariantCulture);
 
 			// Only the exact string "true" enables rotating wheels. Numbers are stored as strings
 			// in the asset and parsed here.

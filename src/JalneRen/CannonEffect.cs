@@ -122,6 +122,7 @@ public class CannonEffectTank : CannonEffect {
 			dist -= _distance + _halfCircle;
 			dot.x = _distance * 0.5f - dist;
 			dot.y = _radius + _offsetY;
+			dot.rotation = 0;
 		} else {
 			dist -= _distance + _halfCircle + _distance;
 			float t = dist / _halfCircle;

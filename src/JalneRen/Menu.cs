@@ -664,6 +664,10 @@ namespace JalneRen
 			// Upgrade tutorial?
 			if (Stats.instance.gamesPlayed > 2 && Stats.instance.coinsBalance > 0 && Stats.instance.bulletFrequencyUpgradesBought <= 0)
 			{
+				if (_upgradeTutorial != null)
+				{
+					_upgradeTutorial.RemoveFromContainer();
+				}
 				_upgradeTutorial = new UpgradeTutorial(_tabFireFrequency.upgradeButtonPos);
 				AddChild(_upgradeTutorial);
 				_upgradeTutorial.MoveToBack();

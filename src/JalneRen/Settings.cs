@@ -86,7 +86,7 @@ namespace JalneRen
         {
             // create a new instance to overwrite any previous values
             _instance = new Settings();
-            Save();
+            _instance.Save();
         }
 
 

@@ -128,7 +128,7 @@ namespace JalneRen
 				// sixth share phase with the first and second.
 				float progress = _attractProgress + i*0.25f;
 				
-				if (progress > 1)
+				while (progress > 1)
 				{
 					progress--;
 				}

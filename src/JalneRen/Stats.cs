@@ -213,7 +213,7 @@ namespace JalneRen
             // The day check runs before the session and game resets. ResetForNewGame and
             // ResetForNewLevel repeat it and each save, so a load always writes the file.
             CheckDailyRecordAndConsecutiveDays();
-            ResetSessionRecord();
+            _instance.ResetSessionRecord();
             _instance.ResetForNewGame();
             _instance.ResetForNewLevel();
 

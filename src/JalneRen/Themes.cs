@@ -209,8 +209,8 @@ namespace JalneRen
 				string ballElement =  (string)themeInfoData["ballElement"];
 				string ballHighlightElement =  (string)themeInfoData["ballHighlightElement"];
 				
-				float ballTextOffsetY = float.Parse((string)themeInfoData["ballTextOffsetY"]);
-				float backgroundOffsetY = float.Parse((string)themeInfoData["backgroundOffsetY"]);
+				float ballTextOffsetY = float.Parse((string)themeInfoData["ballTextOffsetY"], System.Globalization.CultureInfo.InvariantCulture);
+				float backgroundOffsetY = float.Parse((string)themeInfoData["backgroundOffsetY"], System.Globalization.CultureInfo.InvariantCulture);
 
 				AddThemeInfo(
 					themeId, textId, stat, value, 
@@ -752,11 +752,12 @@ namespace JalneRen
 		}
 		
 		/// <summary>
-		/// Does not call the base method, so flashes and blasts are left as they are.
+		/// Clears the confetti, then the flashes and blasts as the base does.
 		/// </summary>
 		public override void CleanUp()
 		{
 			_confetti.Reset();
+			base.CleanUp();
 		}
 		
 		protected void AddConfetti(float x, float y, float size)
