@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// One test for each job in the jobs list, driven through the host as a player would: the host
+/// One test for each thing the game offers, driven through the host as a player would: the host
 /// starts BallBlastMain on a fresh data folder, the test touches what the screen shows.
 /// </summary>
 [Collection("Game")]
@@ -43,7 +43,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job01_StartShowsTheMenu()
+	public void StartShowsTheMenu()
 	{
 		using Session s = new Session(SaveDir(new { gamesPlayed = 3, scoreRecord = 1234, coinsBalance = 500 }));
 		s.Do("wait 2");
@@ -62,7 +62,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job02_PlayARound()
+	public void PlayARound()
 	{
 		// Past two games with a coin and no fire-rate upgrade: the menu shows the upgrade hint.
 		using Session s = new Session(SaveDir(new { gamesPlayed = 3, coinsBalance = 1 }));
@@ -102,7 +102,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job03_SecondChanceByVideoPlaysOnOnce()
+	public void SecondChanceByVideoPlaysOnOnce()
 	{
 		using Session s = new Session();
 		s.Do("wait 1");
@@ -121,7 +121,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job04_PauseAndResume()
+	public void PauseAndResume()
 	{
 		using Session s = new Session();
 		s.Do("tap 0 -400\nwait 2");
@@ -150,7 +150,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job05_UpgradesCostCoinsAndUnlockTheNextTab()
+	public void UpgradesCostCoinsAndUnlockTheNextTab()
 	{
 		using Session s = new Session(SaveDir(new { gamesPlayed = 1, coinsBalance = 10 }));
 		s.Do("wait 2");
@@ -183,7 +183,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job06_LevelsAdvance()
+	public void LevelsAdvance()
 	{
 		// Level 1 needs 20 popped balls and every ball cleared; a strong fire rate helps.
 		using Session s = new Session(SaveDir(new { gamesPlayed = 1, scoreRecord = 5, levelModeEnabed = true, bulletFrequencyUpgradesBought = 17 }));
@@ -198,7 +198,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job07_PowerUps()
+	public void PowerUps()
 	{
 		// Power-ups come from level 3 on, in Levels mode, when switched on (tester panel).
 		using Session s = new Session(SaveDir(new { gamesPlayed = 1, scoreRecord = 5, levelModeEnabed = true, currentLevel = 3,
@@ -214,7 +214,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_ThemesSelectAndRandomToggle()
+	public void ThemesSelectAndRandomToggle()
 	{
 		string dir = Session.NewDataDir();
 		Session.Save(dir, "Themes", new[] {
@@ -242,7 +242,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_CannonsBuyRandomLockedCannon()
+	public void CannonsBuyRandomLockedCannon()
 	{
 		using Session s = new Session(SaveDir(new { gamesPlayed = 1, coinsBalance = 120 }));
 		s.Do("wait 2");
@@ -266,7 +266,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_SettingsVibrationAndLanguage()
+	public void SettingsVibrationAndLanguage()
 	{
 		using Session s = new Session();
 		s.Do("wait 2");
@@ -293,7 +293,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job11_PurchaseUnpaidShowsErrorAndGrantsNothing()
+	public void PurchaseUnpaidShowsErrorAndGrantsNothing()
 	{
 		using Session s = new Session();
 		s.Do("wait 2");
@@ -311,7 +311,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_OfflineEarningsArePaid()
+	public void OfflineEarningsArePaid()
 	{
 		string dir = SaveDir(new { gamesPlayed = 1 });
 		Session.Save(dir, "Offline", new { payoutNeeded = false, lastPayoutTime = Session.Date(DateTime.Now.AddMinutes(-10)) });
@@ -323,7 +323,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job13_TesterPanelOpensAfterLongHold()
+	public void TesterPanelOpensAfterLongHold()
 	{
 		using Session s = new Session();
 		s.Do("wait 2");
@@ -345,7 +345,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job14_ProgressSurvivesARestart()
+	public void ProgressSurvivesARestart()
 	{
 		string dir = SaveDir(new { gamesPlayed = 1, coinsBalance = 100 });
 		using (Session s = new Session(dir))
@@ -386,7 +386,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job15_RemoteSettingsReplacePriceDefaults()
+	public void RemoteSettingsReplacePriceDefaults()
 	{
 		string dir = SaveDir(new { gamesPlayed = 1, coinsBalance = 1, bulletFrequencyUpgradesBought = 2 });
 		File.WriteAllText(Path.Combine(dir, "remote_settings.json"),
