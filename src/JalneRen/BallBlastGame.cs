@@ -593,21 +593,21 @@ namespace JalneRen
 			// other state does nothing.
 			_stateMachine = new StateMachine((int)GameStates.End, (int)GameEvents.End);
 			_stateMachine.state = (int)GameStates.Init;
-			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Init, Action0); //start -> idle
-			_stateMachine.AddEventHandler((int)GameEvents.Resume, (int)GameStates.Idle, Action1); //idle -> playing
-			_stateMachine.AddEventHandler((int)GameEvents.Result, (int)GameStates.Playing, Action2); //playing -> game over
-			// Next and Resume both lead from Over to payout. Action3 itself refuses to act until
+			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Init, InitToIdle); //start -> idle
+			_stateMachine.AddEventHandler((int)GameEvents.Resume, (int)GameStates.Idle, IdleToPlaying); //idle -> playing
+			_stateMachine.AddEventHandler((int)GameEvents.Result, (int)GameStates.Playing, PlayingToOver); //playing -> game over
+			// Next and Resume both lead from Over to payout. OverToPayout itself refuses to act until
 			// _progress reaches 1.
-			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Over, Action3); //game over -> payout
-			_stateMachine.AddEventHandler((int)GameEvents.Resume, (int)GameStates.Over, Action3); //game over -> payout
-			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Payout, Action4); //payout -> new game
-			_stateMachine.AddEventHandler((int)GameEvents.SecondChanceRequested, (int)GameStates.SecondChanceGiven, Action5);
-			_stateMachine.AddEventHandler((int)GameEvents.SecondChanceDeclined, (int)GameStates.SecondChanceGiven, Action6);
-			_stateMachine.AddEventHandler((int)GameEvents.RewardedVideoSkipped, (int)GameStates.SecondChanceGiven, Action7);
-			_stateMachine.AddEventHandler((int)GameEvents.ExtraLife, (int)GameStates.SecondChanceGiven, Action8);
-			_stateMachine.AddEventHandler((int)GameEvents.Resume, (int)GameStates.Playing_Done, Action9); //tutorial -> playing
-			_stateMachine.AddEventHandler((int)GameEvents.PauseButtonPressed, (int)GameStates.Playing, Action10); //playing -> paused
-			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Paused, Action11); //paused -> playing
+			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Over, OverToPayout); //game over -> payout
+			_stateMachine.AddEventHandler((int)GameEvents.Resume, (int)GameStates.Over, OverToPayout); //game over -> payout
+			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Payout, PayoutToNext); //payout -> new game
+			_stateMachine.AddEventHandler((int)GameEvents.SecondChanceRequested, (int)GameStates.SecondChanceGiven, TakeSecondChance);
+			_stateMachine.AddEventHandler((int)GameEvents.SecondChanceDeclined, (int)GameStates.SecondChanceGiven, DeclinedToOver);
+			_stateMachine.AddEventHandler((int)GameEvents.RewardedVideoSkipped, (int)GameStates.SecondChanceGiven, VideoSkippedToOver);
+			_stateMachine.AddEventHandler((int)GameEvents.ExtraLife, (int)GameStates.SecondChanceGiven, ExtraLifeToPlaying);
+			_stateMachine.AddEventHandler((int)GameEvents.Resume, (int)GameStates.Playing_Done, TutorialToPlaying); //tutorial -> playing
+			_stateMachine.AddEventHandler((int)GameEvents.PauseButtonPressed, (int)GameStates.Playing, PlayingToPaused); //playing -> paused
+			_stateMachine.AddEventHandler((int)GameEvents.Next, (int)GameStates.Paused, PausedToPlaying); //paused -> playing
 		}
 
 		private void SetState(int newState)
@@ -716,14 +716,14 @@ namespace JalneRen
 			}
 		}
 
-		private void Action0()
+		private void InitToIdle()
 		{
 			//start -> idle
 			DoOfflinePayoutCheck();
 			SetState((int)GameStates.Idle);
 		}
 
-		private void Action1()
+		private void IdleToPlaying()
 		{
 			//idle -> playing
 			Menu.instance.Close(false);
@@ -743,12 +743,12 @@ namespace JalneRen
 
 			Go.to(this, 0.5f, new TweenConfig().floatProp("y", _playingY, false).setEaseType(EaseType.BackOut));
 			// Special bullets only for the Moon theme together with one of the two space cannons.
-			// Action4 repeats the same check when moving on to the next level.
+			// PayoutToNext repeats the same check when moving on to the next level.
 			Core.useSpecialBullets = (Settings.instance.activeTheme == "Moon" && (Settings.instance.activeCannon == "Space" || Settings.instance.activeCannon == "Spaceship"));
 			SetState((int)GameStates.Playing);
 		}
 
-		private void Action2()
+		private void PlayingToOver()
 		{
 			//playing -> game over
 			if (Core.gameMode == GameModes.Levels && _levelResult == LevelResult.Won) //Win
@@ -768,7 +768,7 @@ namespace JalneRen
 					Handheld.Vibrate();
 
 				// A second chance is offered at most once per run. secondChanceUsed is set in
-				// Action8 and cleared on a new Normal or Easy game or on returning to Init.
+				// ExtraLifeToPlaying and cleared on a new Normal or Easy game or on returning to Init.
 				if (Core.secondChanceUsed == false && SecondChance.instance.SecondChanceAvailable())
 				{
 					SecondChance.instance.Show();
@@ -784,7 +784,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action3()
+		private void OverToPayout()
 		{
 			//Game over -> Payout
 			if (_progress < 1)
@@ -803,7 +803,7 @@ namespace JalneRen
 			SetState((int)GameStates.Payout); //Payout
 		}
 
-		private void Action4()
+		private void PayoutToNext()
 		{
 			//Payout -> next level or start
 			_cover.RemoveFromContainer();
@@ -830,7 +830,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action5()
+		private void TakeSecondChance()
 		{
 			//Second chance -> SecondChanceGiven
 			switch (SecondChance.instance.secondChanceResult)
@@ -849,7 +849,7 @@ namespace JalneRen
 					}
 					break;
 				case SecondChanceResult.Extra_Life:
-					// Extra_Life skips the ad and goes straight to the ExtraLife handler, Action8.
+					// Extra_Life skips the ad and goes straight to the ExtraLife handler, ExtraLifeToPlaying.
 					_stateMachine.HandleEvent((int)GameEvents.ExtraLife);
 					break;
 				default:
@@ -858,7 +858,7 @@ namespace JalneRen
 			}
 		}
 
-		private void Action6()
+		private void DeclinedToOver()
 		{
 			//Second chance declined -> Game Over
 
@@ -880,13 +880,13 @@ namespace JalneRen
 				_stateMachine.HandleEvent((int)GameEvents.RewardedVideoSkipped);
 		}
 
-		private void Action7()
+		private void VideoSkippedToOver()
 		{
 			//Rewarded video skipped -> Game Over
 			GameOver();
 		}
 
-		private void Action8()
+		private void ExtraLifeToPlaying()
 		{
 			// The result is cleared so the Playing state does not raise Result again in the next
 			// frame.
@@ -895,7 +895,7 @@ namespace JalneRen
 			GiveSecondChance();
 		}
 
-		private void Action9()
+		private void TutorialToPlaying()
 		{
 			//Tutorial -> Playing
 			if (_tutorial != null)
@@ -909,7 +909,7 @@ namespace JalneRen
 			SetState((int)GameStates.Playing);
 		}
 
-		private void Action10()
+		private void PlayingToPaused()
 		{
 			//Playing -> Paused
 			if (_cover == null)
@@ -951,7 +951,7 @@ namespace JalneRen
 			SetState((int)GameStates.Paused);
 		}
 
-		private void Action11()
+		private void PausedToPlaying()
 		{
 			//Unpaused -> Playing
 			Debug.Log("state: GameStates.Playing");
@@ -1353,10 +1353,10 @@ namespace JalneRen
 			
 			// The power-up's hit count is half the fire rate, at least 5. For example, 16
 			// bullets/s gives 8 and 6 bullets/s gives 5.
-			int powerUpUsefulFireRate = Stats.instance.bulletsPerSecond / 2;
-			powerUpUsefulFireRate = Math.Max(5, powerUpUsefulFireRate);
+			int powerUpHitPoints = Stats.instance.bulletsPerSecond / 2;
+			powerUpHitPoints = Math.Max(5, powerUpHitPoints);
 			_powerUpLayer.AddChild(_powerUpContainer);
-			_powerUpContainer.Reset(powerUpUsefulFireRate);
+			_powerUpContainer.Reset(powerUpHitPoints);
 		}
 
 		public void CheckForNewThemeUnlock()
@@ -1413,8 +1413,8 @@ namespace JalneRen
 			int coinsNeeded = (int) (_totalCoinsNeeded - _totalCoinsCreated);
 			// Past 2 coin upgrades, only 80% of pops drop coins. The debt still grows, so later
 			// drops make up for the skipped ones.
-			int nrOfCoinsPerSpawn = Stats.instance.coinUpgradesBought > 2 ? 80 : 100;
-			if (NMRandom.Int(100) < nrOfCoinsPerSpawn)
+			int coinDropChance = Stats.instance.coinUpgradesBought > 2 ? 80 : 100;
+			if (NMRandom.Int(100) < coinDropChance)
 			{
 				for( int i = 0; coinsNeeded > 0 && i < 3; i++ )
 				{
@@ -1649,7 +1649,7 @@ namespace JalneRen
 				value = NMRandom.Range(min, max); //Making sure it's random but not too high to start with
 			}
 			
-			value = (int)Mathf.Min(value, Core.maxBallValue*2);
+			value = Mathf.Min(value, Core.maxBallValue*2);
 
 			// During the first second of a level, balls are valued at the level number.
 			if (_playTimeInLevel <= 1)
@@ -1828,7 +1828,7 @@ namespace JalneRen
 		private void CheckBallAndBulletCollisions()
 		{
 			bool smashSomething = false;
-			bool bossSmashedSomething = false;
+			bool ballSplit = false;
 			// Only one hit per bullet counts. After a bullet becomes obsolete, the later checks
 			// skip it.
 			for (int i = 0; i < _bulletPool.objects.Count; i++)
@@ -1916,7 +1916,7 @@ namespace JalneRen
 								ball2.Reset(ball.size - 1, (int) (ball.originalValue/2));
 								ball2.Split(ball.x + (ball.width - ball1.width) * 0.5f, ball.unscaledPosY, false);
 								AddChild(ball2);
-								bossSmashedSomething = true; //Borrowing the bossSmashedSomething var to check balls spliting.
+								ballSplit = true;
 							}
 							else
 							{
@@ -1936,7 +1936,7 @@ namespace JalneRen
 						}
 					}
 				}
-				if (bossSmashedSomething) //Stop after a split, the ball pool has changed
+				if (ballSplit) //Stop after a split, the ball pool has changed
 					break;
 			}
 			// Dead balls and bosses are removed after all checks, so the lists don't change while
@@ -2274,8 +2274,7 @@ namespace JalneRen
 			{
 				float nrX = NMRandom.Range(-ScoreBoard.instance.halfWidth, ScoreBoard.instance.halfWidth);
 				float nrY = NMRandom.Range(-ScoreBoard.instance.height, ScoreBoard.instance.height);
-				Color col = _confettiColors.Next();
-				_confetti.AddConfetti(nrX, ScoreBoard.instance.gameOverY + nrY, element, col, 1f);
+				_confetti.AddConfetti(nrX, ScoreBoard.instance.gameOverY + nrY, element, _confettiColors.Next(), 1f);
 			}
 		}
 
@@ -2450,9 +2449,9 @@ namespace JalneRen
 							{
 								int chance = 12 + Stats.instance.currentLevelAttempts;
 								chance = Math.Min(chance, 20);
-								bool powerUpFree = NMRandom.Int(100) < chance;
+								bool spawnPowerUp = NMRandom.Int(100) < chance;
 							
-								if (_nrOfSpawnedSmallBallsTotal < Stats.instance.ballsNeededInCurrentLevel && powerUpFree)
+								if (_nrOfSpawnedSmallBallsTotal < Stats.instance.ballsNeededInCurrentLevel && spawnPowerUp)
 								{
 									AddPowerUp();
 								}
@@ -2468,7 +2467,7 @@ namespace JalneRen
 						if (_fireTimer <= 0)
 						{
 							SpawnBullets();
-							_fireTimer = Core.fireSpeed;
+							_fireTimer = Core.fireInterval;
 						}
 					}
 
@@ -2488,7 +2487,7 @@ namespace JalneRen
 					}
 					
 					
-					// Any result, win or loss, moves the game to Over through Action2.
+					// Any result, win or loss, moves the game to Over through PlayingToOver.
 					if (_levelResult != LevelResult.Unknown)
 					{
 						_stateMachine.HandleEvent((int)GameEvents.Result);

@@ -99,7 +99,7 @@ namespace JalneRen {
 		public static float coinCollectX;
 		public static float coinCollectY;
 		
-		public static float fireSpeed;
+		public static float fireInterval;
 		public static float bulletsPerSecond;
 		public static float firePower;
 		public static int maxBallValue;
@@ -147,15 +147,15 @@ namespace JalneRen {
 		public static bool bossesEnabled = false;
 
 		/// <summary>
-		/// Worked example with no upgrades: bulletsPerSecond 3, fireSpeed 0.333 s, firePower 1,
+		/// Worked example with no upgrades: bulletsPerSecond 3, fireInterval 0.333 s, firePower 1,
 		/// maxBallValue 5*1*3 = 15, ballRedValue 3, which is raised to 10.
 		/// </summary>
 		public static void UpdateFireStatsEasy() {
 			bulletsPerSecond = initialFireFrequency + Stats.instance.bulletFrequencyUpgradesBought;
-			fireSpeed = 1/bulletsPerSecond;
+			fireInterval = 1/bulletsPerSecond;
 			// This floors the shot interval at 0.05 s, i.e. 20 shots per second. bulletsPerSecond
 			// itself keeps growing, so ball values still scale past that point.
-			fireSpeed = Mathf.Max(fireSpeed, .05f);
+			fireInterval = Mathf.Max(fireInterval, .05f);
 
 			firePower = initialFirePower + Stats.instance.bulletPowerUpgradesBought*additionalFirePowerPerUpgrade;
 			coinSpeed = initialCoinSpeed + Stats.instance.coinUpgradesBought*additionalCoinSpeedPerUpgrade;
@@ -173,8 +173,8 @@ namespace JalneRen {
 		/// </summary>
 		public static void UpdateFireStatsNormal() {
 			bulletsPerSecond = initialFireFrequency + Stats.instance.bulletFrequencyUpgradesBought;
-			fireSpeed = 1/bulletsPerSecond;
-			fireSpeed = Mathf.Max(fireSpeed, .05f);
+			fireInterval = 1/bulletsPerSecond;
+			fireInterval = Mathf.Max(fireInterval, .05f);
 
 			firePower = initialFirePower + Stats.instance.bulletPowerUpgradesBought*additionalFirePowerPerUpgrade;
 			coinSpeed = initialCoinSpeed + Stats.instance.coinUpgradesBought*additionalCoinSpeedPerUpgrade;
@@ -192,8 +192,8 @@ namespace JalneRen {
 		/// </summary>
 		public static void UpdateFireStatsLevels() {
 			bulletsPerSecond = initialFireFrequency + Stats.instance.bulletFrequencyUpgradesBought;
-			fireSpeed = 1/bulletsPerSecond;
-			fireSpeed = Mathf.Max(fireSpeed, .05f);
+			fireInterval = 1/bulletsPerSecond;
+			fireInterval = Mathf.Max(fireInterval, .05f);
 
 			firePower = initialFirePower + Stats.instance.bulletPowerUpgradesBought*additionalFirePowerPerUpgrade;
 			coinSpeed = initialCoinSpeed + Stats.instance.coinUpgradesBought*additionalCoinSpeedPerUpgrade;
