@@ -207,8 +207,8 @@ public class CannonData {
 	}
 
 	public void IncCurrentCannonUse () {
-		string actorId = GetActiveCannonId();
-		CannonInfo cannonInfo = GetCannonInfo(actorId);
+		string cannonId = GetActiveCannonId();
+		CannonInfo cannonInfo = GetCannonInfo(cannonId);
 		// Uses are counted only for unlocked skins, but the data is saved on every call.
 		if (cannonInfo != null && cannonInfo.unlocked) {
 			cannonInfo.used++;

@@ -93,14 +93,12 @@ namespace JalneRen
 				{
 						// Uses UnbiasedTime rather than the device clock. The stored time has
 						// whole-second precision because the converter drops milliseconds.
-						double secondsSinceLastPayout = (UnbiasedTime.Instance.Now() - instance.lastPayoutTime).TotalSeconds;
-						return secondsSinceLastPayout;
+						return (UnbiasedTime.Instance.Now() - instance.lastPayoutTime).TotalSeconds;
 				}
 
 				public double GetMinutesSinceLastPayout()
 				{
-						double minutesSinceLastPayout = (UnbiasedTime.Instance.Now() - instance.lastPayoutTime).TotalMinutes;
-						return minutesSinceLastPayout;
+						return (UnbiasedTime.Instance.Now() - instance.lastPayoutTime).TotalMinutes;
 				}
 
 				public void PayoutDone()

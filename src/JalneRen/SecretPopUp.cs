@@ -26,8 +26,7 @@ namespace JalneRen
 		public SecretPopUp()
 		{
 			var theme = new Theme();
-			var theType = theme.GetType();
-			var fields = theType.GetFields();
+			var fields = theme.GetType().GetFields();
 			colorNames = new string[fields.Length];
 
 			for (int i = 0; i < fields.Length; i++)
@@ -100,7 +99,7 @@ namespace JalneRen
 			Menu.instance.UpdateProgress();
 		}
 
-		void UnlockAllCannonsPress()
+		void UnlockAllCannonsPressed()
 		{
 			MessageBar.instance.AddMessageToQueue("Unlocked", "All cannons unlocked", "Message", 1f, 3.0f);
 			CannonData.instance.UnlockAllCannons();
@@ -116,7 +115,7 @@ namespace JalneRen
 			GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(Futile.displayScale, Futile.displayScale, 1f));
 			GUILayout.Space(30f);
 			
-			GUILayout.Label(""+Application.productName+" - Version: 1.7.3 ("+34+")");
+			GUILayout.Label(""+Application.productName+" - Version: "+Version.versionNr+" ("+Version.buildNr+")");
 			GUILayout.Label("Cohort: " + VoodooSauce.GetPlayerCohort());
 			GUILayout.BeginHorizontal ();
 			if(GUILayout.Button("Close"))
@@ -196,7 +195,7 @@ namespace JalneRen
 
 			if(GUILayout.Button("Unlock All Cannons"))
 			{
-				UnlockAllCannonsPress();
+				UnlockAllCannonsPressed();
 			}
 
 			GUILayout.EndHorizontal();

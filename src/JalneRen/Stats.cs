@@ -38,15 +38,15 @@ namespace JalneRen
         {
             DateTime date = (DateTime)value;
 
-            Dictionary<string, object> ht = new Dictionary<string, object>();
-            ht.Add("y", date.Year);
-            ht.Add("m", date.Month);
-            ht.Add("d", date.Day);
-            ht.Add("hh", date.Hour);
-            ht.Add("mm", date.Minute);
-            ht.Add("ss", date.Second);
+            Dictionary<string, object> fields = new Dictionary<string, object>();
+            fields.Add("y", date.Year);
+            fields.Add("m", date.Month);
+            fields.Add("d", date.Day);
+            fields.Add("hh", date.Hour);
+            fields.Add("mm", date.Minute);
+            fields.Add("ss", date.Second);
 
-            return ht;
+            return fields;
         }
 
         public override object ReadJson(Type type, Dictionary<string, object> value)
@@ -59,9 +59,7 @@ namespace JalneRen
             int hour = Int32.Parse(value["hh"].ToString());
             int minute = Int32.Parse(value["mm"].ToString());
             int second = Int32.Parse(value["ss"].ToString());
-            DateTime date = new DateTime(year, month, day, hour, minute, second);
-
-            return date;
+            return new DateTime(year, month, day, hour, minute, second);
         }
 
     }
@@ -486,7 +484,7 @@ namespace JalneRen
             get
             {
                 // Base rate of 3 bullets per second, plus one per frequency upgrade.
-                return _instance.bulletFrequencyUpgradesBought + 3;
+                return _instance.bulletFrequencyUpgradesBought + Core.initialFireFrequency;
             }
         }
 
@@ -568,13 +566,13 @@ namespace JalneRen
         /// </summary>
         public long CalcCurrentCannonPrice()
         {
-            long startPrice = 50;
+            long price = 50;
             for (int i = 0; i < CannonData.instance.CountUnlockedCannons() - 1; i++)
             {
-                startPrice *= 2;
+                price *= 2;
             }
-            startPrice = System.Math.Min(startPrice, 10000);
-            return startPrice;
+            price = System.Math.Min(price, 10000);
+            return price;
         }
 
 

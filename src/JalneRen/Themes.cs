@@ -139,44 +139,44 @@ namespace JalneRen
 			string backgroundTopElement, string backgroundBottomElement, string backgroundTileElement, string backgroundStretchedElement,
 			string cloudElement, string ballElement, string ballHighlightElement, float ballTextOffsetY, float backgroundOffsetY)
 		{
-			ThemeInfo _themeInfo;
+			ThemeInfo themeInfo;
 			// An existing entry with this id is reused so its saved progress survives.
 			if (_themesById.ContainsKey(themeId))
 			{
-				_themeInfo = _themesById[themeId];
+				themeInfo = _themesById[themeId];
 			}
 			else
 			{
-				_themeInfo = new ThemeInfo();
-				_themesById.Add(themeId, _themeInfo);
+				themeInfo = new ThemeInfo();
+				_themesById.Add(themeId, themeInfo);
 			}
 			
 			// Init clears the list first, so each id appears once, in file order.
-			_themes.Add(_themeInfo);
+			_themes.Add(themeInfo);
 
-			_themeInfo.themeId = themeId;
-			_themeInfo.textId = textId;
+			themeInfo.themeId = themeId;
+			themeInfo.textId = textId;
 			
-			_themeInfo.unlockStat = unlockStat;
-			_themeInfo.unlockValue = unlockValue;
+			themeInfo.unlockStat = unlockStat;
+			themeInfo.unlockValue = unlockValue;
 			
-			_themeInfo.backgroundTopElement = backgroundTopElement;
-			_themeInfo.backgroundBottomElement = backgroundBottomElement;
-			_themeInfo.backgroundTileElement = backgroundTileElement;
-			_themeInfo.backgroundStretchedElement = backgroundStretchedElement;
-			_themeInfo.cloudElement = cloudElement;
-			_themeInfo.ballElement = ballElement;
-			_themeInfo.ballHighlightElement = ballHighlightElement;
-			_themeInfo.ballTextOffsetY = ballTextOffsetY;
-			_themeInfo.backgroundOffsetY = backgroundOffsetY;
+			themeInfo.backgroundTopElement = backgroundTopElement;
+			themeInfo.backgroundBottomElement = backgroundBottomElement;
+			themeInfo.backgroundTileElement = backgroundTileElement;
+			themeInfo.backgroundStretchedElement = backgroundStretchedElement;
+			themeInfo.cloudElement = cloudElement;
+			themeInfo.ballElement = ballElement;
+			themeInfo.ballHighlightElement = ballHighlightElement;
+			themeInfo.ballTextOffsetY = ballTextOffsetY;
+			themeInfo.backgroundOffsetY = backgroundOffsetY;
 			
 			// This theme is always unlocked and selected, so there is always at least one theme in
 			// play.
-			if (_themeInfo.themeId.Equals("Mountain"))
+			if (themeInfo.themeId.Equals("Mountain"))
 			{
-				_themeInfo.unlocked = true;
-				_themeInfo.selected = true;
-				_themeInfo.unlockAnimationDone = true;
+				themeInfo.unlocked = true;
+				themeInfo.selected = true;
+				themeInfo.unlockAnimationDone = true;
 			}
 		}
 
@@ -270,22 +270,19 @@ namespace JalneRen
 			return Settings.instance.activeTheme;
 		}
 		
-		/// <summary>
-		/// The variable name says unlocked, but this counts the themes that are still locked.
-		/// </summary>
 		public int CountThemesLeftToUnlock()
 		{
-			int nrOfUnlockedThemes = 0;
+			int nrOfLockedThemes = 0;
 			
 			foreach (ThemeInfo themeInfo in _themes)
 			{
 				if (!themeInfo.unlocked)
 				{
-					nrOfUnlockedThemes++;
+					nrOfLockedThemes++;
 				}
 			}
 			
-			return nrOfUnlockedThemes;
+			return nrOfLockedThemes;
 		}
 		
 		public int CountUnlockedThemes()
@@ -622,8 +619,8 @@ namespace JalneRen
 					
 			// Adds 2 to 5 small splatters scattered within 20 times size of the centre, besides
 			// the main one.
-			int ammount = 2 + NMRandom.Int(4);
-			for (int i= 0; i < ammount; i++)
+			int amount = 2 + NMRandom.Int(4);
+			for (int i= 0; i < amount; i++)
 			{
 				AddSplatter(	splatX + NMRandom.Range(-20 * size, 20 * size),
 								splatY + NMRandom.Range(-20 * size, 20 * size),

@@ -22,7 +22,7 @@ namespace JalneRen {
 		public event VoodooSauceManagerEventHandler RestoreEnded;
 		public event VoodooSauceManagerEventHandler InitializeFailure;
 
-		private bool _initializeSucces = false;
+		private bool _initializeSuccess = false;
 		private bool _buying = false;
 
 		public static string noAdsProductId = "com.jalneren.iap.removeads";
@@ -40,9 +40,9 @@ namespace JalneRen {
             VoodooSauce.RequestGdprApplicability(RequestGdprApplicabilityCallBack);
         }
 
-        void RequestGdprApplicabilityCallBack(bool is_applicable)
+        void RequestGdprApplicabilityCallBack(bool isApplicable)
         {
-            _isGdprApplicable = is_applicable;
+            _isGdprApplicable = isApplicable;
         }
 
         /// IAP 
@@ -79,7 +79,7 @@ namespace JalneRen {
         #region IPurchaseDelegate implementation
         public void OnInitializeSuccess()
         {
-            _initializeSucces = true;
+            _initializeSuccess = true;
         }
 
         public void StartPurchase(string productId)
@@ -96,7 +96,7 @@ namespace JalneRen {
         public void OnInitializeFailure(InitializationFailureReason reason)
         {
             Debug.Log("OnInitializeFailure: " + reason);
-            _initializeSucces = false;
+            _initializeSuccess = false;
 
             if (InitializeFailure != null) {
                 InitializeFailure(string.Empty);
@@ -157,7 +157,7 @@ namespace JalneRen {
         }
         public bool isGdprApplicable { get => _isGdprApplicable; }
 
-        public bool initializeSucces { get => _initializeSucces; }
+        public bool initializeSuccess { get => _initializeSuccess; }
         public bool buying { get => _buying; }
     }
 }
