@@ -168,12 +168,12 @@ namespace JalneRen
 			float delta = Core.time * 0.6f;
 			_moveProgress += delta * 2.5f;
 			_appearProgress += Core.time * 0.35f;
-			// Eye offset starts a full screen height up and eases to 0 with an overshoot, so the
+			// Drop offset starts a full screen height up and eases to 0 with an overshoot, so the
 			// boss drops in while already drifting.
-			float eyesOffset = NMMath.Lerp_clamp_ease(Core.gameHeight, 0, _appearProgress, EaseMethods.easeMethodOutBack);
+			float dropOffset = NMMath.Lerp_clamp_ease(Core.gameHeight, 0, _appearProgress, EaseMethods.easeMethodOutBack);
 			// Horizontal swing keeps the ball's edge inside the screen half width.
 			_xPos = _baseX + Mathf.Sin(_moveProgress) * (Core.gameHalfWidth - _ball.width * 0.5f);
-			_yPos = _baseY + Mathf.Cos(_moveProgress * 2.0f) * _ball.height * 0.3f + eyesOffset;
+			_yPos = _baseY + Mathf.Cos(_moveProgress * 2.0f) * _ball.height * 0.3f + dropOffset;
 
 			if (_appearProgress >= 1.0f) {
 				_appearProgress = 0.0f;

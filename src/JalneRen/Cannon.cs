@@ -180,8 +180,7 @@ public class Cannon : FContainer {
 			// Effects are found by class name: id "Tank" creates CannonEffectTank. An id with no
 			// matching class gets no effect. Instances are cached, so Init runs once per id and
 			// later resets only call Start.
-			Assembly a = Assembly.GetExecutingAssembly();
-			CannonEffect effect = a.CreateInstance("JalneRen.CannonEffect" + cannonInfo.cannonId) as CannonEffect;
+			CannonEffect effect = Assembly.GetExecutingAssembly().CreateInstance("JalneRen.CannonEffect" + cannonInfo.cannonId) as CannonEffect;
 			if (effect != null) {
 				effect.Init(_frontLayer, _backLayer);
 				_cannonEffects[cannonInfo.cannonId] = effect;

@@ -73,7 +73,7 @@ namespace JalneRen
 
 				// Angle per section in radians; with 50 sections each spans 2*PI/50, about 0.126
 				// rad.
-				float degreesPerSection = (Mathf.PI * 2.0f)/_nrOfSections;
+				float radiansPerSection = (Mathf.PI * 2.0f)/_nrOfSections;
 				// Three vertices per triangle facet, so the first vertex index is facet index
 				// times three.
 				int vertexIndex = _firstFacetIndex*3;
@@ -86,8 +86,8 @@ namespace JalneRen
 				int v5 = vertexIndex + 5;
 
 				for(int i = 0; i < _nrOfSections; i++) {
-					float s0 = (degreesPerSection * (i + 0));
-					float s1 = (degreesPerSection * (i + 1));
+					float s0 = (radiansPerSection * (i + 0));
+					float s1 = (radiansPerSection * (i + 1));
 
 					// Inner edge sits at radius minus thickness; if thickness exceeds radius the
 					// inner edge flips through the centre.

@@ -187,7 +187,7 @@ public class CoinSprite : FSpacer {
 /// The owner removes it once it is obsolete.
 /// </summary>
 public class Coin : FSpacer {
-	CoinSprite coin;
+	CoinSprite _coinSprite;
 	public bool obsolete;
 
 	bool _landed;
@@ -201,9 +201,9 @@ public class Coin : FSpacer {
 
 	public Coin (float coinScale = 0.25f) : base(FSpacerType.Horizontal, false)
 	{
-		coin = new CoinSprite();
-		coin.scale = coinScale;
-		AddChild(coin);
+		_coinSprite = new CoinSprite();
+		_coinSprite.scale = coinScale;
+		AddChild(_coinSprite);
 
 		UpdatePositions();
 	}
@@ -212,9 +212,9 @@ public class Coin : FSpacer {
 		x = xPos;
 		y = yPos;
 		_coinValue = coinValue;
-		coin.coinValue = coinValue;
+		_coinSprite.coinValue = coinValue;
 		_landed = false;
-		coin.isVisible = true;
+		_coinSprite.isVisible = true;
 		_lifeTime = 10;
 		obsolete = false;
 
@@ -227,9 +227,9 @@ public class Coin : FSpacer {
 		x = xPos;
 		y = yPos;
 		_coinValue = coinValue;
-		coin.coinValue = coinValue;
+		_coinSprite.coinValue = coinValue;
 		_landed = false;
-		coin.isVisible = true;
+		_coinSprite.isVisible = true;
 		_lifeTime = 10;
 		obsolete = false;
 
@@ -243,12 +243,12 @@ public class Coin : FSpacer {
 		y = yPos;
 		_coinValue = -1;
 		_powerType = powerUpType;
-		coin.powerUpType = powerUpType;
+		_coinSprite.powerUpType = powerUpType;
 		// The type is set first so the redraw in the coinValue setter sees it. coinValue here
 		// reads back as -1.
-		coin.coinValue = coinValue;
+		_coinSprite.coinValue = coinValue;
 		_landed = false;
-		coin.isVisible = true;
+		_coinSprite.isVisible = true;
 		_lifeTime = 10;
 		obsolete = false;
 
@@ -300,7 +300,7 @@ public class Coin : FSpacer {
 		_lifeTime -= Core.time;
 		// The last 2 s flicker every 0.1 s before the coin is marked obsolete.
 		if (_lifeTime < 2) {
-			coin.isVisible = (int)(_lifeTime * 10) % 2 == 0 ? true : false;
+			_coinSprite.isVisible = (int)(_lifeTime * 10) % 2 == 0 ? true : false;
 			if (_lifeTime <= 0) {
 				obsolete = true;
 			}

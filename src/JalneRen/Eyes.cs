@@ -62,9 +62,9 @@ namespace JalneRen {
         public void LookAt(float lookX, float lookY) {
             // Converting to local space makes the angle relative to the eyes' own position and
             // rotation.
-            Vector2 vec = StageToLocal(new Vector2(lookX, lookY));
+            Vector2 localTarget = StageToLocal(new Vector2(lookX, lookY));
 
-            float angle = RXUtils.GetAngle(vec);
+            float angle = RXUtils.GetAngle(localTarget);
             lookAngle = angle;
             
             angle = -NMMath.DegreesToRadians(angle);

@@ -42,7 +42,7 @@ namespace JalneRen
                 
                 // Facet index times 4 gives the first vertex slot of this sprite in the render
                 // layer's arrays.
-                int facetIndex = _firstFacetIndex * 4;
+                int vertexIndex = _firstFacetIndex * 4;
 
                 UpdateLocalVertices();
 
@@ -90,10 +90,10 @@ namespace JalneRen
 
                 for (int i = 0; i < _nrOfSections; i ++)
                 {
-                    int v0 = facetIndex + i * 4;
-                    int v1 = facetIndex + i * 4 + 1;
-                    int v2 = facetIndex + i * 4 + 2;
-                    int v3 = facetIndex + i * 4 + 3;
+                    int v0 = vertexIndex + i * 4;
+                    int v1 = vertexIndex + i * 4 + 1;
+                    int v2 = vertexIndex + i * 4 + 2;
+                    int v3 = vertexIndex + i * 4 + 3;
                     
                     colors[v0] = color;
                     colors[v1] = color;
@@ -101,12 +101,12 @@ namespace JalneRen
                     colors[v3] = color;
 
                     // SET VERTICES
-                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v0], _vertices[v0 - facetIndex], 0f);
-                    // _vertices is local to this sprite, so subtracting facetIndex maps the
+                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v0], _vertices[v0 - vertexIndex], 0f);
+                    // _vertices is local to this sprite, so subtracting vertexIndex maps the
                     // render-layer slot back to it.
-                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v1], _vertices[v1 - facetIndex], 0f);
-                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v2], _vertices[v2 - facetIndex], 0f);
-                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v3], _vertices[v3 - facetIndex], 0f);
+                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v1], _vertices[v1 - vertexIndex], 0f);
+                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v2], _vertices[v2 - vertexIndex], 0f);
+                    _concatenatedMatrix.ApplyVector3FromLocalVector2(ref vertices[v3], _vertices[v3 - vertexIndex], 0f);
 
                     // SET UV
                     

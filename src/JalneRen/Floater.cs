@@ -16,8 +16,8 @@ namespace JalneRen {
 		bool _collectable;
 		float _collectDelay;
 
-		Color _color1 = RXColor.GetColorFromHex((uint)0xD92E3B);
-		Color _color2 = RXColor.GetColorFromHex((uint)0xFF7A03);
+		Color _color1 = RXColor.GetColorFromHex(0xD92E3B);
+		Color _color2 = RXColor.GetColorFromHex(0xFF7A03);
 		
 		float _velocity;
 		
