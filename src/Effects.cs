@@ -178,9 +178,9 @@ public class Effects {
     // Emission rate is the larger of two rates, so all particles go out within the short duration.
     // With 5 particles, lifespan 0.5 s and duration 0.01 s, that is max(10, 500) = 500 per second:
     // one burst.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     // Clearing the counters lets a reused emitter start a fresh burst instead of carrying over the
     // time and particle count from its last run.
@@ -270,9 +270,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -360,9 +360,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -451,9 +451,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -540,9 +540,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -629,9 +629,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -723,9 +723,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -776,9 +776,9 @@ public class Effects {
     
     e.fadeParticlesIn = true;
     e.colorEaseMethod = EaseMethods.easeMethodLinear;
-    // Only this initializer sets colorTypes. The others leave it untouched, so an emitter reused
+    // Only this initializer sets colorType. The others leave it untouched, so an emitter reused
     // after this one keeps HSL mode.
-    e.colorTypes = ColorTypes.HSL;
+    e.colorType = ColorTypes.HSL;
     e.hslProgress = 0;
     e.hslProgressVariance = 1;
     e.hslSpeed = 0.5f;
@@ -809,9 +809,9 @@ public class Effects {
     // High quality gives max(75/1.25, 75/0.05) = max(60, 1500) = 1500 per second. Low quality
     // gives max(20, 500) = 500 per second. Either way, everything is emitted within the 0.05 s
     // duration.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -899,9 +899,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -989,9 +989,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1078,9 +1078,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1175,9 +1175,9 @@ public class Effects {
     // always wins. For example, 10 particles with a 0.6 s lifespan gives max(16.7, -10) = 16.7 per
     // second, which keeps about maxParticles alive at once. If maxNrOfParticles is 0, both rates
     // are 0 and nothing is emitted.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1269,9 +1269,9 @@ public class Effects {
 
     // As in the sparkle emitter, duration -1 makes the second rate negative, so the rate is
     // maxParticles / 0.6 per second, emitted continuously.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1361,9 +1361,9 @@ public class Effects {
 
     // Gives max(2/0.45, 2/0.1) = max(4.4, 20) = 20 per second, so both particles come out within
     // the 0.1 s duration.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1444,9 +1444,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1522,9 +1522,9 @@ public class Effects {
     e.tangentialAcceleration = 0;
 
     // Duration is -1, so the rate is 30 / 1.2 = 25 per second, emitted continuously.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1600,9 +1600,9 @@ public class Effects {
     e.tangentialAcceleration = 0;
 
     // Duration is -1, so the rate is 10 / 0.5 = 20 per second, emitted continuously.
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1688,9 +1688,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1780,9 +1780,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1870,9 +1870,9 @@ public class Effects {
     e.tangentialAccelVariance = 0;
     e.tangentialAcceleration = 0;
 
-    float emissionRate1 = (float)e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float)e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float)e.maxParticles / e.particleLifespan;
+    float durationRate = (float)e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -1961,9 +1961,9 @@ public class Effects {
     e.tangentialAcceleration = 0;
 
     // Duration is -1, so the rate is 20 / 2 = 10 per second, emitted continuously.
-    float emissionRate1 = (float) e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float) e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float) e.maxParticles / e.particleLifespan;
+    float durationRate = (float) e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -2055,9 +2055,9 @@ public class Effects {
     e.tangentialAcceleration = 0;
 
     // Duration is -1, so the rate is 10 / 2 = 5 per second, emitted continuously.
-    float emissionRate1 = (float) e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float) e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float) e.maxParticles / e.particleLifespan;
+    float durationRate = (float) e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;
@@ -2150,9 +2150,9 @@ public class Effects {
 
     // Freeze gives max(10/1, 10/9.5) = max(10, about 1.05) = 10 per second over the 9.5 s
     // duration.
-    float emissionRate1 = (float) e.maxParticles / e.particleLifespan;
-    float emissionRate2 = (float) e.maxParticles / e.duration;
-    e.emissionRate = Mathf.Max (emissionRate1, emissionRate2);
+    float lifespanRate = (float) e.maxParticles / e.particleLifespan;
+    float durationRate = (float) e.maxParticles / e.duration;
+    e.emissionRate = Mathf.Max (lifespanRate, durationRate);
         
     e.emitCounter = 0;
     e.elapsedTime = 0;

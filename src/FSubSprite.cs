@@ -21,9 +21,7 @@ public class FSubSprite : FSprite {
 		Rect untrimmedRect = new Rect(trimmedUVRect.x - (element.sourceRect.x * Futile.resourceScale), trimmedUVRect.y - (element.sourceRect.y * Futile.resourceScale), (element.sourceSize.x) * Futile.resourceScale, (element.sourceSize.y) * Futile.resourceScale);
 
 		Rect subRect = new Rect(untrimmedRect.x + untrimmedRect.width * subRec.x, untrimmedRect.y + untrimmedRect.height * subRec.y, untrimmedRect.width * subRec.width, untrimmedRect.height * subRec.height);
-		Rect clampedTrimmedRect;
-	    clampedTrimmedRect = new Rect(untrimmedRect.x + element.sourceRect.x * Futile.resourceScale, untrimmedRect.y + element.sourceRect.y * Futile.resourceScale, element.sourceRect.width * Futile.resourceScale, element.sourceRect.height * Futile.resourceScale);
-		Rect fullClampedTrimmed = clampedTrimmedRect;
+		Rect fullClampedTrimmed = new Rect(untrimmedRect.x + element.sourceRect.x * Futile.resourceScale, untrimmedRect.y + element.sourceRect.y * Futile.resourceScale, element.sourceRect.width * Futile.resourceScale, element.sourceRect.height * Futile.resourceScale);
 
 		// Intersects the packed pixels with the requested part, so UVs never reach outside the
 		// packed area.

@@ -9,8 +9,7 @@ public class JalneRenExternal : MonoBehaviour
 
     public static string GetSystemLanguage()
     {
-        string locale = String.Empty;
-        return locale;
+        return String.Empty;
     }
 
     /// <summary>

@@ -22,9 +22,7 @@ public class NMButton : FButton
 
     public static NMButton Create(string elementName)
     {
-        NMButton result = new NMButton(elementName);
-
-        return result;
+        return new NMButton(elementName);
     }
 
     /// <summary>

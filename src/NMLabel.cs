@@ -14,7 +14,7 @@ public class NMLabel : FGameObjectNode
     /// Caches measured character widths for this label's font and size; the values are not updated
     /// if either changes later.
     /// </summary>
-    private Hashtable dict;
+    private Hashtable charWidths;
     private TextMesh textMesh;
     private Renderer textMeshRenderer;
     private Font _font;
@@ -90,7 +90,7 @@ public class NMLabel : FGameObjectNode
     {
         _font = font;
         _fontMaterial = font.material;
-        if (dict == null) dict = new Hashtable();
+        if (charWidths == null) charWidths = new Hashtable();
         SetupTextMesh(text, fontSize, labelWidth, labelHeight);
     }
 
@@ -122,7 +122,7 @@ public class NMLabel : FGameObjectNode
         textMesh.alignment = defaultAlignment;
         textMesh.anchor = defaultAnchor;
 
-        textMeshRenderer = textMesh.GetComponent<Renderer>() as Renderer;
+        textMeshRenderer = textMesh.GetComponent<Renderer>();
         textMeshRenderer.sharedMaterial = _fontMaterial;
         textMeshRenderer.receiveShadows = false;
         textMeshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
@@ -168,9 +168,8 @@ public class NMLabel : FGameObjectNode
 
     public void TruncateToWidth(float wantedWidth)
     {
-        string text = textMesh.text;
         // A line budget of 0 means wrapLine adds no line breaks.
-        textMesh.text = wrapLine(text, wantedWidth, 0);
+        textMesh.text = wrapLine(textMesh.text, wantedWidth, 0);
     }
 
     /// <summary>
@@ -185,8 +184,8 @@ public class NMLabel : FGameObjectNode
 
         char[] chars = s.ToCharArray();
         char c;
-        float length = 0;
-        float regionWidth = 0;
+        float wordWidth = 0;
+        float lineWidth = 0;
         string region = string.Empty;
         string result = string.Empty;
         string originalText = textMesh.text;
@@ -197,9 +196,9 @@ public class NMLabel : FGameObjectNode
         {
             c = chars[i];
             float cWidth = 0;
-            if (dict.ContainsKey(c))
+            if (charWidths.ContainsKey(c))
             {
-                cWidth = (float)dict[c];
+                cWidth = (float)charWidths[c];
             }
             else
             {
@@ -210,7 +209,7 @@ public class NMLabel : FGameObjectNode
                 textMeshRenderer.transform.rotation = Quaternion.identity;
                 cWidth = textMeshRenderer.bounds.size.x;
                 textMeshRenderer.transform.rotation = r;
-                dict.Add(c, cWidth);
+                charWidths.Add(c, cWidth);
             }
             // A word ends at a space or at the last character; region holds that word with the
             // space before it.
@@ -219,17 +218,17 @@ public class NMLabel : FGameObjectNode
                 if (c != ' ')
                 {
                     region += c.ToString();
-                    length += cWidth;
+                    wordWidth += cWidth;
                 }
-                if (regionWidth + length < w)
+                if (lineWidth + wordWidth < w)
                 {
-                    regionWidth += length;
+                    lineWidth += wordWidth;
                     result += region;
                 }
                 else
                 {
                     if (maxLines != -1 && line >= maxLines) break;
-                    regionWidth = length;
+                    lineWidth = wordWidth;
                     // Turning the leading space into a newline moves the whole word onto the next
                     // line.
                     result += region.Replace(" ", "\n");
@@ -237,7 +236,7 @@ public class NMLabel : FGameObjectNode
 
                 }
                 region = string.Empty;
-                length = 0;
+                wordWidth = 0;
             }
 
             //ignore tag region
@@ -251,19 +250,19 @@ public class NMLabel : FGameObjectNode
             }
 
             // A word that alone reaches the width is broken mid-word.
-            if ((length + cWidth) >= w)
+            if ((wordWidth + cWidth) >= w)
             {
-                regionWidth = length;
+                lineWidth = wordWidth;
                 if (maxLines != 0) result += region + "\n";
                 else result += region;
                 line++;
                 region = c.ToString();
-                length = cWidth;
+                wordWidth = cWidth;
             }
             else
             {
                 region += c.ToString();
-                length += cWidth;
+                wordWidth += cWidth;
             }
         }
         textMesh.text = originalText;

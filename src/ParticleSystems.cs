@@ -48,7 +48,7 @@ public class ParticleEmitter {
 	public ParticleTypes emitterType;
 	public EmitterSpawnTypes spawnType;
 	public RotationTypes rotationType;
-	public ColorTypes colorTypes;
+	public ColorTypes colorType;
 
 	public float particleLifespan, particleLifespanVariance;
 	public float duration;
@@ -167,7 +167,7 @@ public class ParticleEmitter {
 		else
 			s.rotation = NMMath.Lerp_ease(p.rotationStart, p.rotationEnd, t, rotationEaseMethod);
 		float alpha = NMMath.Lerp_ease(p.startColor.a, p.finishColor.a, t, colorEaseMethod);
-		if(colorTypes == ColorTypes.HSL) {
+		if(colorType == ColorTypes.HSL) {
 			p.hue += p.hueSpeed * dt;
 			s.color = RXColor.ColorFromHSL(RXMath.Mod(p.hue, 1f), p.saturation, p.lumination);
 		} else {
@@ -260,12 +260,12 @@ public class ParticleSystems {
 			}
 			if(emitter.active) {
 				if(emitter.emissionRate > 0) {
-					float rate = 1f / emitter.emissionRate;
+					float emitInterval = 1f / emitter.emissionRate;
 					if(emitter.particleCount < emitter.maxParticles)
 						emitter.emitCounter += dt;
-					while(emitter.particleCount < emitter.maxParticles && emitter.emitCounter > rate && _particlesAlive < _maxParticles) {
+					while(emitter.particleCount < emitter.maxParticles && emitter.emitCounter > emitInterval && _particlesAlive < _maxParticles) {
 						AddParticle(emitter);
-						emitter.emitCounter -= rate;
+						emitter.emitCounter -= emitInterval;
 					}
 				}
 				emitter.elapsedTime += dt;
