@@ -299,8 +299,8 @@ namespace JalneRen {
 						buttonSettings.x = buttonX;
 						buttonX += _buttonSpacing;
 					
-						float start = _buttonSpacing + 5f;
-						float y = buttonSettings.y - start;
+						float subButtonSpacing = _buttonSpacing + 5f;
+						float y = buttonSettings.y - subButtonSpacing;
 					
 						// Start far above any real y so the first visible button sets bottomY.
 						float bottomY = 100000f;
@@ -315,7 +315,7 @@ namespace JalneRen {
 								// settings button.
 								button.y = buttonSettings.y + y * NMMath.EaseOutBack(_openProgress);
 								bottomY = Mathf.Min(bottomY, button.y);
-								y -= start * NMMath.EaseOutBack(_openProgress);
+								y -= subButtonSpacing * NMMath.EaseOutBack(_openProgress);
 						}
 					
 						_subButtonBackground.y = buttonSettings.y;

@@ -51,21 +51,21 @@ namespace JalneRen {
 			_headerSpacer.AddChild(unlockCounterSpacer);
 			unlockCounterSpacer.UpdatePositions();
 
-			FSpacer _randomSelectionSpacer = new FSpacer(FSpacerType.Horizontal, false);
-			_randomSelectionSpacer.spacing = Defines.GUI_SPACING * 1f;
+			FSpacer randomSelectionSpacer = new FSpacer(FSpacerType.Horizontal, false);
+			randomSelectionSpacer.spacing = Defines.GUI_SPACING * 1f;
 
 			NMLabel label = new NMLabel(Assets.font, TextManager.GetInstance().GetText("RANDOM"), Defines.textFontSize, -1, -1);
 			label.scale = 0.8f;
 			label.color = ThemeManager.instance.dialogTextColor;
-			_randomSelectionSpacer.AddChild(label);
+			randomSelectionSpacer.AddChild(label);
 
 			_buttonRandom = new FButton("Checkbox_On");
 			_buttonRandom.sprite.color = ThemeManager.instance.dialogTextColor;
-			_randomSelectionSpacer.AddChild(_buttonRandom);
+			randomSelectionSpacer.AddChild(_buttonRandom);
 			UpdateRandomButton();
 			
-			_randomSelectionSpacer.UpdatePositions();
-			_headerSpacer.AddChild(_randomSelectionSpacer);
+			randomSelectionSpacer.UpdatePositions();
+			_headerSpacer.AddChild(randomSelectionSpacer);
 			
 			_headerSpacer.UpdatePositions();
 			// ----------------------------
@@ -96,16 +96,16 @@ namespace JalneRen {
 
 			// Padding placed above and below the scroll list. Example: guiHeight 1136, list 300,
 			// button 100 gives (1136 - 300 - 100) / 4 - 75 = 109.
-			float visibleArea = Core.guiHeight - _scrollList.height - _buttonOk.sprite.height;
-			visibleArea = visibleArea / 4f;
-			visibleArea -= 75f;
+			float listPadding = Core.guiHeight - _scrollList.height - _buttonOk.sprite.height;
+			listPadding = listPadding / 4f;
+			listPadding -= 75f;
 			
 			// BODY
-			AddDummy(visibleArea);
+			AddDummy(listPadding);
 
 			_content.AddChild(_scrollList);
 			
-			AddDummy(visibleArea);
+			AddDummy(listPadding);
 
 			_buttonSpacer = new FSpacer(FSpacerType.Horizontal, false);
 			_buttonSpacer.spacing = Defines.GUI_SPACING * 2f;

@@ -67,7 +67,7 @@ namespace JalneRen {
 			
 			List<FSpacer> horizontalSpacers = new List<FSpacer>();
 			
-			int spacersUsed = 0;
+			int buttonsInRow = 0;
 			var tempSpacer = new FSpacer(FSpacerType.Horizontal, false);
 			tempSpacer.spacing = Defines.GUI_SPACING * 2f;
 			horizontalSpacers.Add(tempSpacer);
@@ -75,7 +75,7 @@ namespace JalneRen {
 			_buttonSpacer.AddChild(tempSpacer);
 			
 			for(int i = 0; i < TextManager.languages.Length; ++i) {
-				var button = NMButton.CreateWithLabel("Button", Assets.font, 170,
+				var button = NMButton.CreateWithLabel("Button", Assets.font, Defines.buttonFontSize,
 					ThemeManager.instance.buttonTextColor, TextManager.languageNames[i], Defines.buttonTextOffset, true, 4f);
 				
 				// The language code travels in button.data and is read back in
@@ -89,9 +89,9 @@ namespace JalneRen {
 				
 				buttonHeight = button.sprite.height;
 				
-				spacersUsed++;
-				if(spacersUsed >= 2 && i < TextManager.languages.Length - 1) {
-					spacersUsed = 0;
+				buttonsInRow++;
+				if(buttonsInRow >= 2 && i < TextManager.languages.Length - 1) {
+					buttonsInRow = 0;
 					
 					tempSpacer = new FSpacer(FSpacerType.Horizontal, false);
 					tempSpacer.spacing = Defines.GUI_SPACING * 2f;

@@ -32,9 +32,9 @@ namespace JalneRen {
 			coinSpacer.marginRight = Defines.GUI_SPACING * 2f;
 			coinSpacer.spacing = Defines.GUI_SPACING * 2f;
 
-			NMLabel _bought = CreateSmallLabel(TextManager.GetInstance().GetText("YOU_EARNED"));
-			_bought.color = ThemeManager.instance.dialogTextColor;
-			coinSpacer.AddChild(_bought);
+			NMLabel earnedLabel = CreateSmallLabel(TextManager.GetInstance().GetText("YOU_EARNED"));
+			earnedLabel.color = ThemeManager.instance.dialogTextColor;
+			coinSpacer.AddChild(earnedLabel);
 			
 			FSpacer priceSpacer = new FSpacer(FSpacerType.Horizontal, false);
 			priceSpacer.spacing = Defines.GUI_SPACING;
@@ -45,10 +45,10 @@ namespace JalneRen {
 			priceSpacer.AddChild(coin);
 
 			// The amount is shown shortened by ToSimpleK but credited in full.
-			NMLabel _coinsLabel = new NMLabel(Assets.font, _coinsEarned.ToSimpleK(), Defines.textFontSize, -1, -1);
-			_coinsLabel.color = ThemeManager.instance.dialogTextColor;
-			_coinsLabel.shouldDestroyOnRemoveFromStage = false;
-			priceSpacer.AddChild(_coinsLabel);
+			NMLabel coinsLabel = new NMLabel(Assets.font, _coinsEarned.ToSimpleK(), Defines.textFontSize, -1, -1);
+			coinsLabel.color = ThemeManager.instance.dialogTextColor;
+			coinsLabel.shouldDestroyOnRemoveFromStage = false;
+			priceSpacer.AddChild(coinsLabel);
 			
 			priceSpacer.UpdatePositions();
 			coinSpacer.AddChild(priceSpacer);

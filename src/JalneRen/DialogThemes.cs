@@ -80,11 +80,11 @@ namespace JalneRen {
 			_buttonOk = CreateButton(TextManager.GetInstance().GetText("OK"));
 			
 			// Same spacing as the cannons dialog.
-			float visibleArea = (Core.guiHeight - _scrollList.height - _buttonOk.sprite.height) / 4f - 75f;
+			float listPadding = (Core.guiHeight - _scrollList.height - _buttonOk.sprite.height) / 4f - 75f;
 			
-			AddDummy(visibleArea);
+			AddDummy(listPadding);
 			_content.AddChild(_scrollList);
-			AddDummy(visibleArea);
+			AddDummy(listPadding);
 			_content.AddChild(_buttonOk);
 			
 			EndContent(DialogModes.Fullscreen);

@@ -6,7 +6,7 @@ namespace JalneRen {
 	/// A row of views on a band across the screen. Dragging scrolls the row; on release it settles
 	/// on the nearest view, or on the next one when a short swipe did not get that far. A tap on a
 	/// view scrolls it to the centre and raises SpacerTapped. The view at the centre (or the one
-	/// the row is settling on) is the selected one. leftColor fills the band, rightColor marks the
+	/// the row is settling on) is the selected one. bandColor fills the band, slotColor marks the
 	/// centre slot. The owner calls Update every frame. Its size (width, height) is the band's, and
 	/// it lays nothing out itself.
 	/// </summary>
@@ -25,7 +25,7 @@ namespace JalneRen {
 		private float _touchStartX;
 		private float _scrollStart;
 		
-		public HorizontalScrollList(List<FSpacer> spacers, Color leftColor, Color rightColor) : base(FSpacerType.Horizontal, false) {
+		public HorizontalScrollList(List<FSpacer> spacers, Color bandColor, Color slotColor) : base(FSpacerType.Horizontal, false) {
 			_spacers = spacers;
 			
 			float itemHeight = 0f;
@@ -41,13 +41,13 @@ namespace JalneRen {
 			FSprite band = new FSprite("Blank");
 			band.width = width;
 			band.height = height;
-			band.color = leftColor;
+			band.color = bandColor;
 			AddChild(band);
 			
 			FSprite slot = new FSprite("Blank");
 			slot.width = _itemWidth + Defines.GUI_SPACING * 2f;
 			slot.height = itemHeight + Defines.GUI_SPACING * 2f;
-			slot.color = rightColor;
+			slot.color = slotColor;
 			AddChild(slot);
 			
 			_items = new FContainer();

@@ -328,7 +328,7 @@ namespace JalneRen
 					_badge.scale = _message.badgeScale;
 					
 					// Wrap text
-					float extraSpace = Futile.screen.width - _badge.width - Defines.GUI_SPACING * 3 - 5;
+					float maxTextWidth = Futile.screen.width - _badge.width - Defines.GUI_SPACING * 3 - 5;
 					
 					// Add
 					_spacerMain.AddChild(_badge);
@@ -337,7 +337,7 @@ namespace JalneRen
 					_spacerText.AddChild(_labelHeader);
 					
 					_labelText.text = _message.text;
-					Effects.WrapToFitWidth(_labelText, extraSpace);
+					Effects.WrapToFitWidth(_labelText, maxTextWidth);
 					_spacerText.AddChild(_labelText);
 			
 					_spacerText.UpdatePositions();

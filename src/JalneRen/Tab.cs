@@ -45,12 +45,12 @@ namespace JalneRen
 			this.AddChild(_background);
 			UpdatePositions();
 
-			var _pageBackground = new FSprite("Blank");
-			_pageBackground.y = -5f;
-			_pageBackground.width = pageWidth;
-			_pageBackground.height = pageHeight;
-			_pageBackground.color = Color.Lerp(tabColor, Color.white, 0.75f);
-			this.AddStaticChild(_pageBackground);
+			var pageBackground = new FSprite("Blank");
+			pageBackground.y = -5f;
+			pageBackground.width = pageWidth;
+			pageBackground.height = pageHeight;
+			pageBackground.color = Color.Lerp(tabColor, Color.white, 0.75f);
+			this.AddStaticChild(pageBackground);
 
 			_pageButton = new FButton("Empty");
 			_pageButton.sprite.width = _background.width;
